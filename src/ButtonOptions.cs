@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Settings button that always sends ActionOptions.
+/// </summary>
+public class ButtonOptions : ButtonBase
+{	
+    protected override void Start( )
+    {
+        base.Start();
+        _functionName = "ActionOptions";
+        _spriteName = "btn_settings";
+        _spriteNamePress = "btn_settings_press";
+        _sfx = "UI/SFX/Select";
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Close button that always sends ActionBack with the cancel sound.
+/// </summary>
+public class ButtonX : ButtonBase
+{	
+    protected override void Start( )
+    {
+        base.Start();
+        _functionName = "ActionBack";
+        _spriteName = "btn_x";
+        _spriteNamePress = "btn_x_press";
+        _sfx = "UI/SFX/Cancel";
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty; holds no behaviour.
+/// </summary>
+public class DebugMenu : MonoBehaviour
+{
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class ScreenEpisodeSelect : ScreenBase
+{
+    // Use this for initialization
+    void Start ()
+    {
+
+    }
+
+    void Update()
+    {
+
+	}
+}

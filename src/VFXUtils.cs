@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class VFXUtils
+{
+	public static void PlayFVX(GameObject vfx)
+	{
+		// Switching off and on restarts the effect even when it is already active.
+		vfx.SetActive(false);
+		vfx.SetActive(true);
+		vfx.particleSystem.Play();
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class VFX_ScriptStart : MonoBehaviour
+{
+    public GameObject Vfx;
+
+    /// <summary>
+    /// Vfx must be assigned before this is called, because PlayFVX reads it straight away.
+    /// </summary>
+    public void ScriptStart()
+    {
+        VFXUtils.PlayFVX(Vfx);
+    }
+}
