@@ -96,7 +96,7 @@ public class Controller : MonoBehaviour
 		}
 	}
 
-	private void OnApplicationExit()
+	private void OnApplicationQuit()
 	{
 		FlurryListener.onEndSession();
 	}

@@ -464,7 +464,7 @@ public class FlurryListener : MonoBehaviour
         logEvent("Purchase Complete", m);
     }
 
-    public static void onPurchaseFail(string screen, string item, string reason, string detail)
+    public static void onPurchaseFail(string screen, string item, string reason, string detail = null)
     {
         Dictionary<string, string> m = new Dictionary<string, string>();
         m.Add("Screen", screen);

@@ -616,7 +616,7 @@ public partial class GameController : FiniteStateMachine<GameController.State> {
 	/// A tile already marked killed is ignored, so repeated hits from one blast are not queued
 	/// twice.
 	/// </summary>
-	public void Kill( TileBasic t, TileBasic killer ) {
+	public void Kill( TileBasic t, TileBasic killer = null ) {
 		if ( t != null && !t.killed ) {
 			float deathTime = t.KillTile();
 			

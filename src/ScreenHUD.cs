@@ -216,7 +216,7 @@ public class ScreenHUD : ScreenBase {
 	}
 	
 	public void ResetControllerConfig(GameController.ControlsConfiguration config, bool dpadOnLeft) {
-		if (config == GameController.ControlsConfiguration.VDPAD) {
+		if (config == GameController.ControlsConfiguration.DPAD) {
 			SetupForVirtualDPadControls(dpadOnLeft);
 		} else {
 			SetupForSlideControls(dpadOnLeft);

@@ -13,7 +13,7 @@ public class TileEmpty : TileBasic
 	{
 		TilePlayer player = objectEntering as TilePlayer;
 		
-		if(direction != Direction.None && player != null)
+		if(direction != TileDirection._0000 && player != null)
 		{
 		}
 	}

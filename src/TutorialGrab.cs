@@ -70,7 +70,7 @@ public class TutorialGrab : TutorialOverlay
 			this.Slide.SetDirection(Vector2.right);
             this.Dpad.SetDirection(Vector2.right);
             // Only the hint for the active control scheme is shown.
-            if (GameController.GetInstance().Controls == GameController.ControlMethod.VIRTUAL_DPAD)
+            if (GameController.GetInstance().Controls == GameController.ControlsConfiguration.DPAD)
             {
                 this.Dpad.Show();
                 this.Slide.Hide();
@@ -95,7 +95,7 @@ public class TutorialGrab : TutorialOverlay
 			// Grab faces left, so the gesture hints point the opposite way to the dig step.
 			this.Slide.SetDirection(-Vector2.right);
             this.Dpad.SetDirection(-Vector2.right);
-            if (GameController.GetInstance().Controls == GameController.ControlMethod.VIRTUAL_DPAD)
+            if (GameController.GetInstance().Controls == GameController.ControlsConfiguration.DPAD)
             {
                 this.Dpad.Show();
                 this.Slide.Hide();

@@ -29,7 +29,7 @@ public class TutorialSlide : TutorialOverlay
 		this.currentDirection = Vector2.zero;
 
 		// The overlay for the other control scheme is hidden before choosing a direction.
-		if (GameController.GetInstance().Controls == GameController.ControlMethod.VIRTUAL_DPAD)
+		if (GameController.GetInstance().Controls == GameController.ControlsConfiguration.DPAD)
 		{
 			this.Slide.Hide();
 		}
@@ -70,7 +70,7 @@ public class TutorialSlide : TutorialOverlay
 		{
             this.Dpad.SetDirection(this.currentDirection);
 			this.Slide.SetDirection(this.currentDirection);
-			if (GameController.GetInstance().Controls == GameController.ControlMethod.VIRTUAL_DPAD)
+			if (GameController.GetInstance().Controls == GameController.ControlsConfiguration.DPAD)
 			{
                 this.Dpad.Show();
 			}

@@ -808,7 +808,7 @@ public class UIController : FiniteStateMachine<UIController.State> {
 	//############################################################################################
 	// GENERIC POPUP	
 	
-	public void LoadPopup(string title, string message, string yes, string no, GenPop.GenPopCallback callback)
+	public void LoadPopup(string title, string message, string yes, string no = null, GenPop.GenPopCallback callback = null)
 	{
 		PopupPrefab = (GameObject) Resources.Load("UI/Prefabs/Gen Popup", typeof(GameObject));
 		PopupScreen = NGUITools.AddChild(RootPanel.gameObject, PopupPrefab);
@@ -1583,7 +1583,7 @@ public class UIController : FiniteStateMachine<UIController.State> {
 			hud = HUDScreen.GetComponent<ScreenHUD>();
 		}
 		
-		if(config == GameController.ControlsConfiguration.PLAY_STYLE1)
+		if(config == GameController.ControlsConfiguration.DPAD)
 		{
 			if(overlay != null)
 			{
