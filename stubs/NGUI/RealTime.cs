@@ -1,0 +1,8 @@
+// Stand-in for NGUI's RealTime: time that runs while the game's time scale is 0.
+using UnityEngine;
+
+public static class RealTime
+{
+	public static float time { get { return Time.realtimeSinceStartup; } }
+	public static float deltaTime { get { return Time.unscaledDeltaTime; } }
+}

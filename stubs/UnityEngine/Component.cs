@@ -1,0 +1,202 @@
+// Stand-in for UnityEngine's Component, Behaviour and MonoBehaviour: the owning gameObject/transform, the
+// GetComponent family and SendMessage forwarded to it, enabled (OnEnable/OnDisable), coroutines, and the
+// life cycle the engine runs (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy; message
+// methods of any access level are found by reflection).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject gameObjectRaw;
+
+		public GameObject gameObject { get { return gameObjectRaw; } }
+		public Transform transform { get { return ReferenceEquals(gameObjectRaw, null) ? null : gameObjectRaw.transform; } }
+
+		public override string name
+		{
+			get { return ReferenceEquals(gameObjectRaw, null) ? base.name : gameObjectRaw.name; }
+			set { if (ReferenceEquals(gameObjectRaw, null)) base.name = value; else gameObjectRaw.name = value; }
+		}
+
+		public string tag { get { return gameObjectRaw.tag; } set { gameObjectRaw.tag = value; } }
+		public bool CompareTag(string tag) { return gameObjectRaw.tag == tag; }
+
+		public Component GetComponent(Type type) { return gameObjectRaw.GetComponent(type); }
+		public T GetComponent<T>() where T : Component { return gameObjectRaw.GetComponent<T>(); }
+		public Component GetComponent(string type) { return gameObjectRaw.GetComponent(type); }
+		public Component[] GetComponents(Type type) { return gameObjectRaw.GetComponents(type); }
+		public T[] GetComponents<T>() where T : Component { return gameObjectRaw.GetComponents<T>(); }
+		public Component GetComponentInChildren(Type type) { return gameObjectRaw.GetComponentInChildren(type); }
+		public Component GetComponentInChildren(Type type, bool includeInactive) { return gameObjectRaw.GetComponentInChildren(type, includeInactive); }
+		public T GetComponentInChildren<T>() where T : Component { return gameObjectRaw.GetComponentInChildren<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive) where T : Component { return gameObjectRaw.GetComponentInChildren<T>(includeInactive); }
+		public Component[] GetComponentsInChildren(Type type) { return gameObjectRaw.GetComponentsInChildren(type); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return gameObjectRaw.GetComponentsInChildren(type, includeInactive); }
+		public T[] GetComponentsInChildren<T>() where T : Component { return gameObjectRaw.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return gameObjectRaw.GetComponentsInChildren<T>(includeInactive); }
+		public Component GetComponentInParent(Type type) { return gameObjectRaw.GetComponentInParent(type); }
+		public T GetComponentInParent<T>() where T : Component { return gameObjectRaw.GetComponentInParent<T>(); }
+
+		// Unity 4 shortcut properties.
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+
+		public void SendMessage(string methodName) { gameObjectRaw.SendMessage(methodName); }
+		public void SendMessage(string methodName, object value) { gameObjectRaw.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, SendMessageOptions options) { gameObjectRaw.SendMessage(methodName, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObjectRaw.SendMessage(methodName, value, options); }
+		public void SendMessageUpwards(string methodName) { gameObjectRaw.SendMessageUpwards(methodName); }
+		public void SendMessageUpwards(string methodName, object value) { gameObjectRaw.SendMessageUpwards(methodName, value); }
+		public void SendMessageUpwards(string methodName, SendMessageOptions options) { gameObjectRaw.SendMessageUpwards(methodName, options); }
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { gameObjectRaw.SendMessageUpwards(methodName, value, options); }
+		public void BroadcastMessage(string methodName) { gameObjectRaw.BroadcastMessage(methodName); }
+		public void BroadcastMessage(string methodName, object value) { gameObjectRaw.BroadcastMessage(methodName, value); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { gameObjectRaw.BroadcastMessage(methodName, options); }
+		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { gameObjectRaw.BroadcastMessage(methodName, value, options); }
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool enabledRaw = true;
+
+		public bool enabled
+		{
+			get { return enabledRaw; }
+			set
+			{
+				if (enabledRaw == value) return;
+				enabledRaw = value;
+				MonoBehaviour mb = this as MonoBehaviour;
+				if (mb == null || destroyed || !mb.awoken || !gameObjectRaw.activeInHierarchy) return;
+				if (value) Lifecycle.Enable(mb); else Lifecycle.Disable(mb);
+			}
+		}
+
+		public bool isActiveAndEnabled { get { return enabledRaw && !destroyed && gameObjectRaw.activeInHierarchy; } }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool awoken, started, onEnableCalled;
+		internal Action updateCall, lateUpdateCall;
+		internal bool callsLooked;
+
+		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
+
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			foreach (System.Reflection.MethodInfo m in Runtime.Methods(GetType(), methodName))
+			{
+				int n = m.GetParameters().Length;
+				if (!typeof(IEnumerator).IsAssignableFrom(m.ReturnType) || n > 1) continue;
+				IEnumerator e = (IEnumerator)Runtime.Invoke(this, m, n == 0 ? null : new[] { value });
+				return e == null ? null : Coroutines.Start(this, e, methodName);
+			}
+			Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+			return null;
+		}
+
+		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
+		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.root == routine); }
+		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
+		public void StopAllCoroutines() { Coroutines.StopAll(this); }
+	}
+
+	// Internal: the engine's life-cycle calls.
+	internal static class Lifecycle
+	{
+		// Awake (once) then OnEnable, for a behaviour on an active object.
+		internal static void Wake(MonoBehaviour mb)
+		{
+			if (!mb.awoken)
+			{
+				mb.awoken = true;
+				Runtime.behaviours.Add(mb);
+				Runtime.CallNoArg(mb, "Awake");
+			}
+			if (mb.enabledRaw && !mb.destroyed && mb.gameObject.activeInHierarchy) Enable(mb);
+		}
+
+		internal static void Enable(MonoBehaviour mb)
+		{
+			if (mb.onEnableCalled) return;
+			mb.onEnableCalled = true;
+			Runtime.CallNoArg(mb, "OnEnable");
+		}
+
+		internal static void Disable(MonoBehaviour mb)
+		{
+			if (!mb.onEnableCalled) return;
+			mb.onEnableCalled = false;
+			Runtime.CallNoArg(mb, "OnDisable");
+		}
+
+		// The object (and what is below it) has just become active in the scene.
+		internal static void ActivateTree(GameObject go)
+		{
+			if (go.destroyed || !go.activeInHierarchy) return;
+			foreach (Component c in go.components.ToArray())
+			{
+				MonoBehaviour mb = c as MonoBehaviour;
+				if (mb != null && !mb.destroyed && go.activeInHierarchy) Wake(mb);
+			}
+			foreach (Transform child in go.transform.children.ToArray())
+				if (child.gameObject.activeSelfRaw) ActivateTree(child.gameObject);
+		}
+
+		// The object (and what is below it) has just stopped being active: OnDisable, and coroutines stop.
+		internal static void DeactivateTree(GameObject go)
+		{
+			foreach (Component c in go.components.ToArray())
+			{
+				MonoBehaviour mb = c as MonoBehaviour;
+				if (mb == null || mb.destroyed) continue;
+				Coroutines.StopAll(mb);
+				Disable(mb);
+			}
+			foreach (Transform child in go.transform.children.ToArray()) DeactivateTree(child.gameObject);
+		}
+
+		static void LookUpCalls(MonoBehaviour mb)
+		{
+			mb.callsLooked = true;
+			System.Reflection.MethodInfo u = Runtime.NoArgMethod(mb.GetType(), "Update");
+			if (u != null) mb.updateCall = () => Runtime.Invoke(mb, u, null);
+			System.Reflection.MethodInfo l = Runtime.NoArgMethod(mb.GetType(), "LateUpdate");
+			if (l != null) mb.lateUpdateCall = () => Runtime.Invoke(mb, l, null);
+		}
+
+		// One frame of Start / Update / coroutines / LateUpdate over the behaviours awake at its beginning.
+		internal static void RunFrame()
+		{
+			Runtime.behaviours.RemoveAll(b => b.destroyed);
+			MonoBehaviour[] all = Runtime.behaviours.ToArray();
+			foreach (MonoBehaviour mb in all)
+			{
+				if (mb.started || !mb.isActiveAndEnabled) continue;
+				mb.started = true;
+				Runtime.CallNoArg(mb, "Start");
+			}
+			foreach (MonoBehaviour mb in all)
+			{
+				if (!mb.started || !mb.isActiveAndEnabled) continue;
+				if (!mb.callsLooked) LookUpCalls(mb);
+				if (mb.updateCall != null) mb.updateCall();
+			}
+			Coroutines.RunFrame();
+			foreach (MonoBehaviour mb in all)
+			{
+				if (!mb.started || !mb.isActiveAndEnabled) continue;
+				if (!mb.callsLooked) LookUpCalls(mb);
+				if (mb.lateUpdateCall != null) mb.lateUpdateCall();
+			}
+		}
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine's GUI (immediate-mode): nothing is drawn and no button is ever pressed.
+namespace UnityEngine
+{
+	public class GUI
+	{
+		public static bool Button(Rect position, string text) { return false; }
+	}
+}

@@ -1,0 +1,39 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+	[Fact]
+	public void BootReachesTheTitleScreen()
+	{
+		Play.Boot();
+		Assert.Equal(UIController.State.InTitle, Play.State);
+		Assert.NotNull(Program.Find("Title Screen"));
+		Assert.Equal(0f, GameObject.Find("Scrim").GetComponent<UISprite>().alpha);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void TapGoesToWorldSelectWithOnePanelPerCaveThatIsNotDevOnly()
+	{
+		Play.Boot();
+		Play.Do("click \"Title Screen\"", "wait 2");
+		Assert.Equal(UIController.State.InWorldSelect, Play.State);
+		int caves = WorldsInfo.Load().caves.Count(c => !CaveInfo.IsDevOnly(c.type));
+		Assert.Equal(caves, Object.FindObjectsOfType(typeof(WorldPanel)).Length);
+		Assert.Equal("0/" + Controller.GetInstance().StarsAvailable, Play.Label("Star Count"));
+	}
+
+	[Fact]
+	public void BackOnTheTitleOpensTheExitPopupAndNoClosesIt()
+	{
+		Play.Boot();
+		Play.Do("key Escape down", "key Escape up", "wait 0.5");
+		Assert.NotNull(Program.Find("Gen Popup"));
+		Play.Do("click No", "wait 0.5");
+		Assert.Null(Program.Find("Gen Popup"));
+		Assert.False(Application.QuitRequested);
+		Assert.Equal(UIController.State.InTitle, Play.State);
+	}
+}
