@@ -1,5 +1,5 @@
 // The host: does the engine's part. Builds the scene, runs frames, and takes one typed command per line from
-// standard input: wait S, click PATH, key NAME down|up, touch X Y, drag X Y, lift, show, quit.
+// standard input: wait S, click PATH [N], key NAME down|up, touch X Y, drag X Y, lift, show, quit.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,7 +35,7 @@ public static class Program
 		{
 			case "wait": EngineHost.Run(Parse(words[1])); break;
 			case "click":
-				GameObject target = Find(words[1]);
+				GameObject target = Find(words[1], words.Length > 2 ? int.Parse(words[2]) : 0);
 				if (target == null) Console.WriteLine("no active object at " + words[1]);
 				else { UICamera.Tap(target); EngineHost.Step(); }
 				break;
@@ -77,11 +77,13 @@ public static class Program
 		return path;
 	}
 
-	// The active object whose path ends with the given one; the one added last wins (the topmost popup).
-	public static GameObject Find(string path)
+	// The active object whose path ends with the given one: the nth match (from 1) in scene order, or with no n the
+	// one added last (the topmost popup).
+	public static GameObject Find(string path, int n = 0)
 	{
 		path = path.Trim('/');
-		return EngineHost.AllObjects.LastOrDefault(g => g.activeInHierarchy && ("/" + PathOf(g)).EndsWith("/" + path));
+		List<GameObject> found = EngineHost.AllObjects.Where(g => g.activeInHierarchy && ("/" + PathOf(g)).EndsWith("/" + path)).ToList();
+		return n > 0 ? found.ElementAtOrDefault(n - 1) : found.LastOrDefault();
 	}
 
 	// The UI state, the labels and sprites of the active screens, and during play the board.

@@ -63,9 +63,14 @@ public class InputManager : MonoBehaviour
 		return _instance;
 	}
 
+	/// <summary>
+	/// A new instance (a new scene) starts with nothing consumed.
+	/// </summary>
 	protected void Awake()
 	{
 		_instance = this;
+		_consumed.Clear();
+		_consumedFrame = -1;
 	}
 
 	void Update()

@@ -151,6 +151,7 @@ public class SoundManager : MonoBehaviour {
 
         PreloadClip("UI/SFX/Select");
         PreloadClip("UI/SFX/Cancel");
+        PreloadClip("UI/SFX/Locked");
 	}
 
 	void Start () 

@@ -29,7 +29,7 @@ public class TileGrid
     /// <summary>
     /// Row-major storage: (x, y) is at y * width + x. For example, width 10 puts (3, 2) at 23.
     /// </summary>
-    private int[] tiles;           
+    public int[] tiles;           
 
     public sKeyValuePair<int, DecoInfo>[] decorations;
 

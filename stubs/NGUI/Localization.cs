@@ -7,8 +7,9 @@ using UnityEngine;
 
 public static class Localization
 {
-	private static List<string> mLanguages;
-	private static Dictionary<string, string[]> mDictionary;
+	private static TextAsset mAsset;
+	private static List<string> mLanguages = new List<string>();
+	private static Dictionary<string, string[]> mDictionary = new Dictionary<string, string[]>();
 
 	public static string language
 	{
@@ -34,16 +35,16 @@ public static class Localization
 		return key;
 	}
 
+	// Parses the file again whenever Resources hands out another asset for it.
 	private static void Load()
 	{
-		if (mDictionary != null)
+		TextAsset asset = Resources.Load("Localization", typeof(TextAsset)) as TextAsset;
+		if (ReferenceEquals(asset, mAsset))
 			return;
+		mAsset = asset;
 		mLanguages = new List<string>();
 		mDictionary = new Dictionary<string, string[]>();
-		TextAsset asset = Resources.Load("Localization", typeof(TextAsset)) as TextAsset;
-		if (asset == null)
-			return;
-		List<List<string>> rows = ParseCsv(asset.text);
+		List<List<string>> rows = asset != null ? ParseCsv(asset.text) : new List<List<string>>();
 		if (rows.Count == 0)
 			return;
 		mLanguages.AddRange(rows[0].GetRange(1, rows[0].Count - 1));

@@ -82,7 +82,7 @@ namespace UnityEngine
 				if (item.animator == null) { Pending.RemoveAt(i); continue; }
 				if (item.animator.gameObject != gameObject || !item.animator.enabled) continue;
 				item.remaining -= Time.deltaTime;
-				if (item.remaining > 0f) continue;
+				if (item.remaining > 1e-4f) continue;
 				Pending.RemoveAt(i);
 				if (due == null) due = new List<Item>();
 				due.Insert(0, item);

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		// Host-facing: the folder for PlayerPrefs and saved files.
+		// Host-facing (EngineHost.DataPath reads and sets it): the folder for PlayerPrefs and saved files.
 		public static string DataPath = Path.Combine(Path.GetTempPath(), "game-data");
 
 		public static string persistentDataPath { get { return DataPath; } }

@@ -21,23 +21,13 @@ namespace UnityEngine
 			set { if (ReferenceEquals(gameObjectRaw, null)) base.name = value; else gameObjectRaw.name = value; }
 		}
 
-		public string tag { get { return gameObjectRaw.tag; } set { gameObjectRaw.tag = value; } }
-		public bool CompareTag(string tag) { return gameObjectRaw.tag == tag; }
 
 		public Component GetComponent(Type type) { return gameObjectRaw.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return gameObjectRaw.GetComponent<T>(); }
-		public Component GetComponent(string type) { return gameObjectRaw.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return gameObjectRaw.GetComponents(type); }
 		public T[] GetComponents<T>() where T : Component { return gameObjectRaw.GetComponents<T>(); }
 		public Component GetComponentInChildren(Type type) { return gameObjectRaw.GetComponentInChildren(type); }
-		public Component GetComponentInChildren(Type type, bool includeInactive) { return gameObjectRaw.GetComponentInChildren(type, includeInactive); }
 		public T GetComponentInChildren<T>() where T : Component { return gameObjectRaw.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) where T : Component { return gameObjectRaw.GetComponentInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type) { return gameObjectRaw.GetComponentsInChildren(type); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return gameObjectRaw.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return gameObjectRaw.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return gameObjectRaw.GetComponentsInChildren<T>(includeInactive); }
-		public Component GetComponentInParent(Type type) { return gameObjectRaw.GetComponentInParent(type); }
 		public T GetComponentInParent<T>() where T : Component { return gameObjectRaw.GetComponentInParent<T>(); }
 
 		// Unity 4 shortcut properties.
@@ -46,18 +36,11 @@ namespace UnityEngine
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
-		public void SendMessage(string methodName) { gameObjectRaw.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { gameObjectRaw.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { gameObjectRaw.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObjectRaw.SendMessage(methodName, value, options); }
-		public void SendMessageUpwards(string methodName) { gameObjectRaw.SendMessageUpwards(methodName); }
-		public void SendMessageUpwards(string methodName, object value) { gameObjectRaw.SendMessageUpwards(methodName, value); }
 		public void SendMessageUpwards(string methodName, SendMessageOptions options) { gameObjectRaw.SendMessageUpwards(methodName, options); }
 		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { gameObjectRaw.SendMessageUpwards(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { gameObjectRaw.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object value) { gameObjectRaw.BroadcastMessage(methodName, value); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { gameObjectRaw.BroadcastMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { gameObjectRaw.BroadcastMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -77,7 +60,7 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isActiveAndEnabled { get { return enabledRaw && !destroyed && gameObjectRaw.activeInHierarchy; } }
+		internal bool isActiveAndEnabled { get { return enabledRaw && !destroyed && gameObjectRaw.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -88,25 +71,19 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
 
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-		public Coroutine StartCoroutine(string methodName, object value)
+		public Coroutine StartCoroutine(string methodName)
 		{
-			foreach (System.Reflection.MethodInfo m in Runtime.Methods(GetType(), methodName))
+			System.Reflection.MethodInfo m = Runtime.NoArgMethod(GetType(), methodName);
+			if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
 			{
-				int n = m.GetParameters().Length;
-				if (!typeof(IEnumerator).IsAssignableFrom(m.ReturnType) || n > 1) continue;
-				IEnumerator e = (IEnumerator)Runtime.Invoke(this, m, n == 0 ? null : new[] { value });
-				return e == null ? null : Coroutines.Start(this, e, methodName);
+				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+				return null;
 			}
-			Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-			return null;
+			IEnumerator e = (IEnumerator)Runtime.Invoke(this, m, null);
+			return e == null ? null : Coroutines.Start(this, e, methodName);
 		}
 
 		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
-		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.root == routine); }
-		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
-		public void StopAllCoroutines() { Coroutines.StopAll(this); }
 	}
 
 	// Internal: the engine's life-cycle calls.

@@ -86,7 +86,7 @@ namespace UnityEngine
 		static void Broadcast(string message, object value, bool hasValue)
 		{
 			foreach (MonoBehaviour mb in Runtime.behaviours.ToArray())
-				if (!mb.destroyed) Runtime.Call(mb, message, value, hasValue);
+				if (!mb.destroyed && mb.gameObject.activeInHierarchy) Runtime.Call(mb, message, value, hasValue);
 		}
 
 		public static IEnumerable<GameObject> RootObjects
@@ -96,10 +96,8 @@ namespace UnityEngine
 
 		public static IEnumerable<GameObject> AllObjects { get { return Runtime.objects.FindAll(g => !g.destroyed); } }
 
-		// Input as the player gives it; Down/Up show in the next frame.
+		// Input as the player gives it; it shows from the next frame.
 		public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
-		public static void SetMouseButton(int button, bool down) { Input.SetKey(KeyCode.Mouse0 + button, down); }
-		public static void SetMousePosition(float x, float y) { Input.SetMousePosition(x, y); }
 		public static void SetTouch(float x, float y) { Input.SetTouch(x, y); }
 		public static void ReleaseTouch() { Input.ReleaseTouch(); }
 	}

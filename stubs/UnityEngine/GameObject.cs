@@ -20,11 +20,6 @@ namespace UnityEngine
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 
-		public GameObject(string name, params Type[] components) : this(name, false)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		internal GameObject(string name, bool template)
 		{
 			this.name = name;
@@ -76,8 +71,6 @@ namespace UnityEngine
 			else if (!was && now) Lifecycle.ActivateTree(this);
 		}
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
 		// ---- components
 
 		internal Component AddComponentRaw(Type type)
@@ -117,19 +110,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() where T : Component { return GetComponent(typeof(T)) as T; }
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components) if (c.GetType().Name == type && !c.destroyed) return c;
-			return null;
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) list.Add(c);
-			return list.ToArray();
-		}
-
 		public T[] GetComponents<T>() where T : Component
 		{
 			List<T> list = new List<T>();
@@ -137,9 +117,10 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
+		// Depth first over itself and its children; only active objects unless includeInactive.
 		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
-		public Component GetComponentInChildren(Type type, bool includeInactive)
+		internal Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			if (!includeInactive && !activeChain) return null;
 			Component c = GetComponent(type);
@@ -154,11 +135,8 @@ namespace UnityEngine
 		}
 
 		public T GetComponentInChildren<T>() where T : Component { return GetComponentInChildren(typeof(T), false) as T; }
-		public T GetComponentInChildren<T>(bool includeInactive) where T : Component { return GetComponentInChildren(typeof(T), includeInactive) as T; }
 
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		internal Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> list = new List<Component>();
 			if (includeInactive || activeChain) CollectInChildren(type, includeInactive, list);
@@ -172,14 +150,12 @@ namespace UnityEngine
 				if (includeInactive || child.gameObject.activeSelfRaw) child.gameObject.CollectInChildren(type, includeInactive, list);
 		}
 
-		public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
+		public T[] GetComponentsInChildren<T>() where T : Component
 		{
-			return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)c);
+			return Array.ConvertAll(GetComponentsInChildren(typeof(T), false), c => (T)c);
 		}
 
-		public Component GetComponentInParent(Type type)
+		internal Component GetComponentInParent(Type type)
 		{
 			for (Transform t = _transform; !ReferenceEquals(t, null); t = t.parentRaw)
 			{
@@ -200,37 +176,33 @@ namespace UnityEngine
 
 		// ---- messages (not sent to inactive objects; disabled behaviours receive them, as on the engine)
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			Runtime.NoReceiver(methodName, this, options, Runtime.SendTo(this, methodName, null, false));
+		}
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			Runtime.NoReceiver(methodName, this, options, Runtime.SendTo(this, methodName, value, true));
 		}
 
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
+		public void SendMessageUpwards(string methodName, SendMessageOptions options) { Upwards(methodName, null, false, options); }
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { Upwards(methodName, value, true, options); }
 
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+		void Upwards(string methodName, object value, bool hasValue, SendMessageOptions options)
 		{
 			bool any = false;
 			for (Transform t = _transform; !ReferenceEquals(t, null); t = t.parentRaw)
-				if (Runtime.SendTo(t.gameObject, methodName, value, true)) any = true;
+				if (Runtime.SendTo(t.gameObject, methodName, value, hasValue)) any = true;
 			Runtime.NoReceiver(methodName, this, options, any);
 		}
 
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
+		public void BroadcastMessage(string methodName, SendMessageOptions options)
 		{
 			List<GameObject> tree = new List<GameObject>();
 			Runtime.Collect(this, tree);
 			bool any = false;
-			foreach (GameObject g in tree) if (Runtime.SendTo(g, methodName, value, true)) any = true;
+			foreach (GameObject g in tree) if (Runtime.SendTo(g, methodName, null, false)) any = true;
 			Runtime.NoReceiver(methodName, this, options, any);
 		}
 
@@ -254,20 +226,6 @@ namespace UnityEngine
 			foreach (GameObject g in Runtime.objects)
 				if (!g.destroyed && g.name == name && g.activeInHierarchy) return g;
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject g in Runtime.objects)
-				if (!g.destroyed && g.tag == tag && g.activeInHierarchy) return g;
-			return null;
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Runtime.objects.FindAll(g => !g.destroyed && g.tag == tag && g.activeInHierarchy).ToArray();
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace UnityEngine
 
 		public virtual string name { get { return _name; } set { _name = value; } }
 
-		public int GetInstanceID() { return _id; }
+		internal int id { get { return _id; } }
 
 		static bool Alive(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 
@@ -47,8 +47,6 @@ namespace UnityEngine
 			return Cloner.Clone(original, go => { go.transform.position = position; go.transform.rotation = rotation; });
 		}
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
-
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 
 		public static void Destroy(Object obj, float t)
@@ -56,18 +54,6 @@ namespace UnityEngine
 			if (!Alive(obj)) return;
 			Runtime.pendingDestroys.Add(new KeyValuePair<Object, double>(obj, Time.timeD + Math.Max(0f, t)));
 		}
-
-		public static void DestroyImmediate(Object obj) { Runtime.DestroyNow(obj); }
-
-		public static void DontDestroyOnLoad(Object target) { }
-
-		public static Object FindObjectOfType(Type type)
-		{
-			Object[] all = FindObjectsOfType(type);
-			return all.Length > 0 ? all[0] : null;
-		}
-
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
 		// Components of active objects in the live scene (templates and inactive objects are skipped).
 		public static Object[] FindObjectsOfType(Type type)
@@ -129,12 +115,7 @@ namespace UnityEngine
 				}
 				if (ps.Length == 0 && pick == null) pick = m;
 			}
-			if (pick == null)
-			{
-				foreach (MethodInfo m in ms)
-					if (m.GetParameters().Length == 1 && !m.GetParameters()[0].ParameterType.IsValueType) { pick = m; args = new object[] { null }; break; }
-				if (pick == null) return false;
-			}
+			if (pick == null) return false;
 			Invoke(mb, pick, args);
 			return true;
 		}

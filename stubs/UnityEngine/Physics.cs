@@ -94,7 +94,7 @@ namespace UnityEngine
 
 		static long Key(Collider a, Collider b)
 		{
-			long x = a.GetInstanceID(), y = b.GetInstanceID();
+			long x = a.id, y = b.id;
 			return x < y ? (x << 32) | y : (y << 32) | x;
 		}
 	}

@@ -64,22 +64,18 @@ namespace UnityEngine
 			set { if (ReferenceEquals(parentRaw, null)) localEulerAngles = value; else rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 lossyScale
+		internal Vector3 lossyScale
 		{
 			get { return ReferenceEquals(parentRaw, null) ? _localScale : Vector3.Scale(parentRaw.lossyScale, _localScale); }
 		}
 
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-
-		public Vector3 TransformPoint(Vector3 p)
+		internal Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 q = _localRotation * Vector3.Scale(p, _localScale) + _localPosition;
 			return ReferenceEquals(parentRaw, null) ? q : parentRaw.TransformPoint(q);
 		}
 
-		public Vector3 InverseTransformPoint(Vector3 p)
+		internal Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 q = ReferenceEquals(parentRaw, null) ? p : parentRaw.InverseTransformPoint(p);
 			q = Quaternion.Inverse(_localRotation) * (q - _localPosition);
@@ -88,31 +84,11 @@ namespace UnityEngine
 
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.Self ? rotation * translation : translation;
-		}
-
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-
 		public void Rotate(Vector3 axis, float angle, Space relativeTo)
 		{
 			if (relativeTo == Space.Self) localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 		}
-
-		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
-
-		public void Rotate(Vector3 eulerAngles, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(eulerAngles);
-			if (relativeTo == Space.Self) localRotation = _localRotation * q;
-			else rotation = q * rotation;
-		}
-
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 
 		// ---- hierarchy
 
@@ -122,9 +98,7 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public void SetParent(Transform parent) { SetParent(parent, true); }
-
-		public void SetParent(Transform newParent, bool worldPositionStays)
+		internal void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			if (ReferenceEquals(newParent, null) ? ReferenceEquals(parentRaw, null) : ReferenceEquals(newParent, parentRaw)) return;
 			for (Transform t = newParent; !ReferenceEquals(t, null); t = t.parentRaw)
@@ -146,37 +120,6 @@ namespace UnityEngine
 			bool nowActive = go.activeInHierarchy;
 			if (wasActive && !nowActive) Lifecycle.DeactivateTree(go);
 			else if (!wasActive && nowActive) Lifecycle.ActivateTree(go);
-		}
-
-		public Transform root
-		{
-			get { Transform t = this; while (!ReferenceEquals(t.parentRaw, null)) t = t.parentRaw; return t; }
-		}
-
-		public int childCount { get { return children.Count; } }
-
-		public Transform GetChild(int index) { return children[index]; }
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; !ReferenceEquals(t, null); t = t.parentRaw) if (ReferenceEquals(t, parent)) return true;
-			return false;
-		}
-
-		public int GetSiblingIndex() { return ReferenceEquals(parentRaw, null) ? 0 : parentRaw.children.IndexOf(this); }
-
-		public void SetAsLastSibling()
-		{
-			if (ReferenceEquals(parentRaw, null)) return;
-			parentRaw.children.Remove(this);
-			parentRaw.children.Add(this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			if (ReferenceEquals(parentRaw, null)) return;
-			parentRaw.children.Remove(this);
-			parentRaw.children.Insert(0, this);
 		}
 
 		// A child by name, or a descendant by path "a/b/c"; inactive ones included.
