@@ -1,5 +1,5 @@
 // The host: does the engine's part. Builds the scene, runs frames, and takes one typed command per line from
-// standard input: wait S, click PATH [N], key NAME down|up, touch X Y, drag X Y, lift, show, quit.
+// standard input: wait S, click PATH [N], key NAME down|up, touch X Y, drag X Y, lift, show, seed N (fixes Random), quit.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,6 +47,7 @@ public static class Program
 			case "drag": EngineHost.SetTouch(Parse(words[1]), Parse(words[2])); EngineHost.Step(); break;
 			case "lift": EngineHost.ReleaseTouch(); EngineHost.Step(); break;
 			case "show": Console.Write(Show()); break;
+			case "seed": UnityEngine.Random.InitState(int.Parse(words[1])); break;
 			case "quit": return false;
 			default: Console.WriteLine("unknown command " + words[0]); break;
 		}
@@ -86,13 +87,15 @@ public static class Program
 		return n > 0 ? found.ElementAtOrDefault(n - 1) : found.LastOrDefault();
 	}
 
-	// The UI state, the labels and sprites of the active screens, and during play the board.
+	// The UI state, the achievements queued for game services, the labels, sprites and textures of the active screens, and
+	// during play the board.
 	public static string Show()
 	{
 		StringBuilder sb = new StringBuilder();
 		UIController ui = UIController.GetInstance();
 		GameController game = GameController.GetInstance();
 		sb.AppendLine("state: " + (ui != null ? ui.currentState.ToString() : "none") + (game != null && game.enabled ? ", game " + game.currentState : ""));
+		if (PlayerPrefs.GetString("Achievements") != "") sb.AppendLine("achievements queued: " + PlayerPrefs.GetString("Achievements"));
 		if (ui != null && ui.RootPanel != null)
 			foreach (UIWidget w in ui.RootPanel.GetComponentsInChildren<UIWidget>())
 			{
@@ -101,6 +104,7 @@ public static class Program
 				UISprite sprite = w as UISprite;
 				if (label != null && label.text != "") sb.AppendLine("  " + PathOf(w.gameObject) + ": \"" + label.text.Replace("\n", "\\n") + "\"");
 				else if (sprite != null && sprite.spriteName != "") sb.AppendLine("  " + PathOf(w.gameObject) + ": [" + sprite.spriteName + "]");
+				else if (w is UITexture && ((UITexture)w).mainTexture != null) sb.AppendLine("  " + PathOf(w.gameObject) + ": [" + ((UITexture)w).mainTexture.name + "]");
 			}
 		if (game != null && game.enabled && game.GetLevel() != null && game.GetPlayer() != null)
 		{

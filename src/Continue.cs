@@ -22,12 +22,13 @@ public class Continue : ScreenBase
     }
 
     /// <summary>
-    /// The flag is not read; the text always uses the out-of-time strings.
+    /// died is true for a death with time left (crushed, an enemy, a blast); only running out of
+    /// time gets the out-of-time title.
     /// </summary>
     public void SetCauseOfDeath( bool died )
     {
         Cost.text = CostOfContinue.ToString();
-        Title.text = Localization.Get("STR_CONTINUE_OUT_OF_TIME");
+        Title.text = Localization.Get(died ? "STR_CONTINUE" : "STR_CONTINUE_OUT_OF_TIME");
         Message.text = Localization.Get("STR_CONTINUE_WITH_MORE_TIME");
         Inventory.text = InventoryManager.GetInstance().GetItemCount(TileId.Premium).ToString();
     }

@@ -8,6 +8,7 @@ public class FreezeTime : PowerupDef {
 
 	public FreezeTime() {
 		PowerUpType = TileId.StopTime;
+		_duration += CharacterBonus("freeze");
 	}
 
 	protected override void OnPowerUpStart() {

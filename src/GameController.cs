@@ -390,11 +390,10 @@ public partial class GameController : FiniteStateMachine<GameController.State> {
 	}
 	
 	/// <summary>
-	/// The player is revived at the start of the countdown, but the blast and the return to Playing
-	/// wait until it ends.
+	/// The player stays dead through the countdown, so the blast at its end spares it (as in
+	/// Failed_Start); it is revived right after the blast, and play resumes.
 	/// </summary>
 	protected void ContinueCooldown_Start() {
-		_characterTileScript.Revive ();
 		Level_ContinueCooldownStart = Time.time;
 	}
 	
@@ -402,8 +401,9 @@ public partial class GameController : FiniteStateMachine<GameController.State> {
 	protected void ContinueCooldown_Update() {
 		RenderHUD();
 		if( Time.time >= (Level_ContinueCooldownStart + ContinueCooldownTime) ) {
-			// Clears the tiles around the revived player before play resumes.
+			// Clears the tiles around the player before play resumes.
 			DivineProtection();
+			_characterTileScript.Revive ();
 			if(_resetGraceCounter) {
 				// A continue with reset requested opens a two-second grace window.
 				_graceTimeLeft = 2f;
@@ -441,7 +441,7 @@ public partial class GameController : FiniteStateMachine<GameController.State> {
 		if ( timeLeft != _prevTimeLeft ) {
 			// Each second drained from the clock gives 10 points, scaled by the current
 			// multiplier, e.g. a 3-second drop in one frame adds 30 at 1x.
-			IncrementScore( _timeScoreValue * (_prevTimeLeft - timeLeft) );
+			IncrementScore( (int)(_timeScoreValue * (_prevTimeLeft - timeLeft) * _scoreMultiplier) );
 			RenderHUD();
 			_prevTimeLeft = timeLeft;
 		}
@@ -1534,7 +1534,10 @@ public partial class GameController : FiniteStateMachine<GameController.State> {
 							// Only spawn if nothing else is there (even things traversible, like tokens)
 							if(t.dynamicTiles == null || t.dynamicTiles.Count == 0) {
 								TileBasic newTile = InsertTile( it, tileType );
-								newTile.TriggerAppearVFX();
+								// A static type (e.g. Empty) inserts nothing, so there is nothing to show.
+								if( newTile != null ) {
+									newTile.TriggerAppearVFX();
+								}
 							}
 						}
 					}
@@ -1563,8 +1566,8 @@ public partial class GameController : FiniteStateMachine<GameController.State> {
 	
 	// Score control functions.
 	public void IncrementScore(int delta) {
-		// The multiplier applies before the clamp at zero, e.g. +15 at 2x adds 30.
-		Results_Score += (int)(delta * _scoreMultiplier);
+		// Callers apply the score multiplier themselves; the total is clamped at zero.
+		Results_Score += delta;
 		if( Results_Score < 0 ) {
 			Results_Score = 0;
 		}

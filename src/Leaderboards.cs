@@ -2,9 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Sends the player's totals to the game-services leaderboards: the score stored over every level
-/// of every cave, and the treasure chests found in all levels (kept in PlayerPrefs). Like
-/// Achievements, nothing is sent while signed out; as both are totals, the next send after sign-in
-/// carries everything.
+/// of every cave, and the treasure chests found in all levels (kept in PlayerPrefs). Each call
+/// sends at once; the service refuses while signed out, and as both are totals, the next send after
+/// sign-in carries everything.
 /// </summary>
 public class Leaderboards
 {
@@ -15,11 +15,8 @@ public class Leaderboards
 
 	public static void UpdateScore()
 	{
-		if (PlayGameServices.isSignedIn())
-		{
-			int totalScore = WorldsInfo.Load().GetTotalScore();
-			PlayGameServices.submitScore(TotalScoreLeaderboardId, totalScore);
-		}
+		int totalScore = WorldsInfo.Load().GetTotalScore();
+		PlayGameServices.submitScore(TotalScoreLeaderboardId, totalScore);
 	}
 
 	public static void AddChests(int chests)
@@ -27,10 +24,6 @@ public class Leaderboards
 		int total = PlayerPrefs.GetInt(ChestsKey, 0) + chests;
 		PlayerPrefs.SetInt(ChestsKey, total);
 		PlayerPrefs.Save();
-
-		if (PlayGameServices.isSignedIn())
-		{
-			PlayGameServices.submitScore(ChestsLeaderboardId, total);
-		}
+		PlayGameServices.submitScore(ChestsLeaderboardId, total);
 	}
 }

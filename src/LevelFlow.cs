@@ -82,13 +82,14 @@ public class LevelFlow
 
 	public Dictionary<TileId, string> GetTilePrefabPaths()
 	{
-		Dictionary<TileId, string> paths = new Dictionary<TileId, string>();
-		if (tilePrefabPaths != null)
+		if (tilePrefabPaths == null)
 		{
-			for (int i = 0; i < tilePrefabPaths.Length; ++i)
-			{
-				paths[tilePrefabPaths[i].Key] = tilePrefabPaths[i].Value;
-			}
+			return null;
+		}
+		Dictionary<TileId, string> paths = new Dictionary<TileId, string>();
+		for (int i = 0; i < tilePrefabPaths.Length; ++i)
+		{
+			paths[tilePrefabPaths[i].Key] = tilePrefabPaths[i].Value;
 		}
 		return paths;
 	}

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Sits on the controller object beside GameController. Keeps which power-ups the player has
-/// unlocked (in PlayerPrefs, so they stay across restarts until a reset), and runs the power-up
-/// definitions started by a use or a pickup for their time.
+/// unlocked (in PlayerPrefs, so they stay across restarts until a reset), runs the power-up
+/// definition started by each use for its time, and puts pickups into the inventory.
 /// </summary>
 public class PowerUpManager : MonoBehaviour
 {
@@ -66,7 +66,7 @@ public class PowerUpManager : MonoBehaviour
 	{
 		PowerupDef def = CreateDef(type);
 		if (def != null) {
-			Run(def, def.Duration);
+			Run(def);
 		}
 
 		if (PowerupTriggerEvent != null) {
@@ -75,16 +75,20 @@ public class PowerUpManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A pickup lying in the level takes effect at once, for the pickup's own time.
+	/// A pickup lying in the level goes into the inventory (one more of its type, unlocked so the
+	/// HUD shows its button) for the player to use later.
 	/// </summary>
 	public void Collect(GameObject collector, TilePowerup powerup)
 	{
 		if (powerup.pickupSound != null) {
 			SoundManager.PlaySfx(powerup.pickupSound);
 		}
-		if (powerup.def != null) {
-			Run(powerup.def, powerup.duration);
+		if (powerup.def == null) {
+			return;
 		}
+		InventoryManager.GetInstance().AddItem(powerup.def.PowerUpType, 1);
+		MakeAvailable(powerup.def.PowerUpType);
+		GameController.GetInstance().RefreshPowerUps();
 	}
 
 	/// <summary>
@@ -115,16 +119,16 @@ public class PowerUpManager : MonoBehaviour
 	/// One running definition per type: a second one of a type already running starts that one
 	/// again with the new time.
 	/// </summary>
-	private void Run(PowerupDef def, float duration)
+	private void Run(PowerupDef def)
 	{
 		for (int i = 0; i < _running.Count; i++) {
 			if (_running[i].PowerUpType == def.PowerUpType) {
-				_running[i].Begin(duration);
+				_running[i].Begin(def.Duration);
 				return;
 			}
 		}
 		_running.Add(def);
-		def.Begin(duration);
+		def.Begin(def.Duration);
 	}
 
 	private PowerupDef CreateDef(TileId type)

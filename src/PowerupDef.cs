@@ -10,7 +10,7 @@ public class PowerupDef {
 	public TileId PowerUpType;
 
 	/// <summary>
-	/// Seconds the effect lasts when used from the inventory; a pickup tile passes its own.
+	/// Seconds the effect lasts.
 	/// </summary>
 	protected float _duration = 5.0f;
 
@@ -49,6 +49,15 @@ public class PowerupDef {
 		_running = false;
 		_timeLeft = 0.0f;
 		OnPowerUpEnd();
+	}
+
+	/// <summary>
+	/// Seconds the current character's bonus of this powerType ("freeze", "score2x", as the
+	/// character screen shows it) adds; 0 for other characters.
+	/// </summary>
+	protected static float CharacterBonus(string powerType) {
+		Character.CharacterInfo info = CharacterManager.GetInstance().CurCharacterInfo;
+		return info.powerType == powerType ? float.Parse(info.powerValue) : 0.0f;
 	}
 
 	protected virtual void OnPowerUpStart() {

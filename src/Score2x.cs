@@ -8,6 +8,7 @@ public class Score2x : PowerupDef {
 
 	public Score2x() {
 		PowerUpType = TileId.Score2x;
+		_duration += CharacterBonus("score2x");
 	}
 
 	protected override void OnPowerUpStart() {

@@ -116,6 +116,7 @@ public class ScreenOptions : ScreenBase {
 			// The handler is removed when the restore finishes, so repeated restores do not stack
 			// handlers.
 			StoreKitListener.inventoryRestoreEvent += restoreTransactionsFinished;
+			StoreKitListener.restoreFailsEvent += restoreTransactionsFailed;
 			StoreKitListener.RestoreAndroidPurchases();
 		}
 	}
@@ -128,6 +129,7 @@ public class ScreenOptions : ScreenBase {
 	void restoreTransactionsFailed( string error )
 	{
 		Debug.Log( "restoreTransactionsFailed: " + error );
+		StoreKitListener.restoreFailsEvent -= restoreTransactionsFailed;
 		StoreKitListener.inventoryRestoreEvent -= restoreTransactionsFinished;
 		UIController.GetInstance().UnloadMTX();
 		UIController.GetInstance().LoadPopup("STR_TRANSACTION", "STR_MTX_RESTORE_ERROR", "STR_OK", null, DoneRestoreMTX);
@@ -137,6 +139,7 @@ public class ScreenOptions : ScreenBase {
 	{
 		Debug.Log("restoreTransactionsFinished");
 		StoreKitListener.inventoryRestoreEvent -= restoreTransactionsFinished;	
+		StoreKitListener.restoreFailsEvent -= restoreTransactionsFailed;
 		UIController.GetInstance().UnloadMTX();
 		UIController.GetInstance().LoadPopup("STR_TRANSACTION", "STR_MTX_RESTORE_SUCCESSFUL", "STR_OK", null, DoneRestoreMTX);	
 	}

@@ -16,6 +16,7 @@ public class StoreKitListener : MonoBehaviour
 	public static event PriceListSucceedsDelegate priceListSucceedsEvent;
 	public static event PriceListFailsDelegate priceListFailsEvent;
 	public static event InventoryRestoreDelegate inventoryRestoreEvent;
+	public static event Action<string> restoreFailsEvent;
 
 	// Product Identifiers
 	private const string WorldPurchasePrefix = "Cave_";
@@ -250,6 +251,8 @@ public class StoreKitListener : MonoBehaviour
 	
 	private static void restoreListReceivedEvent(List<IAPProduct> productList)
 	{
+		// A null list is a failed request: nothing is restored.
+		if (productList == null) { if (restoreFailsEvent != null) restoreFailsEvent(null); return; }
 		string[] items = FormatItemsForGooglePlay(ProductIDs);
 
 		for (int i = 0; i < IAP.androidPurchasedItems.Count; i++)

@@ -1,7 +1,8 @@
 // Stand-in for the Etcetera Android plug-in (immersive mode, store review prompt and page, local notifications).
 // Nothing is shown and no store page is opened: each call is recorded in Calls, and local notifications are kept in
 // ScheduledNotifications (scheduling an id again replaces it, cancelling removes it). src subscribes to no dialog
-// answer event, so none is declared.
+// answer event, so none is declared. Each scheduled notification is also printed on Console.Out ("[notifications] ...").
+using System;
 using System.Collections.Generic;
 
 public class EtceteraAndroid
@@ -47,6 +48,7 @@ public class EtceteraAndroid
 		Calls.Add("scheduleNotification " + id);
 		ScheduledNotifications.RemoveAll(n => n.id == id);
 		ScheduledNotifications.Add(new Notification { id = id, secondsFromNow = secondsFromNow, title = title, subtitle = subtitle, text = text, sound = sound });
+		Console.WriteLine("[notifications] " + id + " in " + secondsFromNow + " s: " + title + " / " + text);
 	}
 
 	// Test-facing: forget the recorded calls and notifications.

@@ -1,7 +1,9 @@
 // Stand-in for the Flurry Android plug-in (analytics and ad spaces). Analytics calls are recorded: logEvent in
 // Events (name, parameters, timed), the session in SessionActive, the rest in Calls. Ad calls are recorded in
 // AdRequests and never fill: a fetch answers FlurryAndroidManager.spaceDidFailToReceiveAdEvent, an availability check
-// adNotAvailableForSpaceEvent, a display onRenderFailedEvent, each at once.
+// adNotAvailableForSpaceEvent, a display onRenderFailedEvent, each at once. Sessions, events and ad calls are also
+// printed, one line each, on Console.Out ("[analytics] ...", "[ads] flurry ...").
+using System;
 using System.Collections.Generic;
 
 public static class FlurryAndroid
@@ -23,12 +25,14 @@ public static class FlurryAndroid
 	{
 		SessionActive = true;
 		Calls.Add("onStartSession");
+		Console.WriteLine("[analytics] session start");
 	}
 
 	public static void onEndSession()
 	{
 		SessionActive = false;
 		Calls.Add("onEndSession");
+		Console.WriteLine("[analytics] session end");
 	}
 
 	public static void setLogEnabled(bool enable) { Calls.Add("setLogEnabled " + enable); }
@@ -56,29 +60,36 @@ public static class FlurryAndroid
 			}
 		}
 		Events.Add(new Event { name = eventName, parameters = copy, timed = isTimed });
+		Console.WriteLine("[analytics] event " + eventName + " {" + string.Join(", ", System.Linq.Enumerable.Select(copy, p => p.Key + "=" + p.Value)) + "}");
 	}
 
 	public static void fetchAdsForSpace(string adSpace, AdLocation location)
 	{
-		AdRequests.Add("fetchAdsForSpace " + adSpace + " " + location);
+		Ad("fetchAdsForSpace " + adSpace + " " + location);
 		FlurryAndroidManager.Raise(FlurryAndroidManager.spaceDidFailToReceiveAdEvent, adSpace);
 	}
 
 	public static void checkIfAdIsAvailable(string adSpace, AdLocation location, long timeout)
 	{
-		AdRequests.Add("checkIfAdIsAvailable " + adSpace + " " + location);
+		Ad("checkIfAdIsAvailable " + adSpace + " " + location);
 		FlurryAndroidManager.Raise(FlurryAndroidManager.adNotAvailableForSpaceEvent, adSpace);
 	}
 
 	public static void displayAd(string adSpace, AdLocation location, long timeout)
 	{
-		AdRequests.Add("displayAd " + adSpace + " " + location);
+		Ad("displayAd " + adSpace + " " + location);
 		FlurryAndroidManager.Raise(FlurryAndroidManager.onRenderFailedEvent, adSpace);
 	}
 
 	public static void removeAd(string adSpace)
 	{
-		AdRequests.Add("removeAd " + adSpace);
+		Ad("removeAd " + adSpace);
+	}
+
+	static void Ad(string request)
+	{
+		AdRequests.Add(request);
+		Console.WriteLine("[ads] flurry " + request);
 	}
 
 	// Test-facing: forget everything recorded.

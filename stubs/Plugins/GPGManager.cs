@@ -1,6 +1,6 @@
 // Stand-in for the Play Game Services plug-in's callbacks: the events src subscribes to. The PlayGameServices
 // stand-in raises them at once: a failed sign-in (always, unless a test signed in), and on a test's own calls a
-// successful sign-in, a sign-out and accepted achievement unlocks. unlockAchievementFailedEvent is never raised.
+// successful sign-in, a sign-out and achievement unlocks (accepted; an empty id fails).
 using System;
 
 public class GPGManager

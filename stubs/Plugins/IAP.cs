@@ -17,7 +17,7 @@ public static class IAP
 		{ "pack_starter", "$1.99" }, { "pack_large", "$4.99" },
 		{ "gacha_small", "$2.99" }, { "gacha_medium", "$4.99" }, { "gacha_large", "$9.99" }, { "gacha_xlarge", "$19.99" },
 		{ "premium_small", "$1.99" }, { "premium_medium", "$4.99" }, { "premium_large", "$9.99" }, { "premium_xlarge", "$29.99" },
-		{ "turnoffads", "$2.99" },
+		{ "turnoffads", "$2.99" }, { "gacha_single", "$0.99" }, { "cave_crittercreek", "$2.99" },
 	};
 
 	public static List<IAPProduct> androidPurchasedItems = new List<IAPProduct>();

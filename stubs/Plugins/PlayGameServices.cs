@@ -2,7 +2,10 @@
 // attemptSilentAuthentication() and authenticate() raise GPGManager.authenticationFailedEvent at once and
 // isSignedIn() stays false. What src sends is recorded (UnlockedAchievements, SubmittedScores, Shown); while signed
 // out nothing else happens, as the service would refuse. Only a test's own TestSignIn() signs in; then sign-in calls
-// report success and unlocks are accepted (unlockAchievementSucceededEvent). No screen is shown.
+// report success and unlocks are accepted (unlockAchievementSucceededEvent), except an empty id, which the service
+// does not know (unlockAchievementFailedEvent). No screen is shown. Sign-in attempts,
+// unlocks, scores and screens are also printed on Console.Out ("[game services] ...").
+using System;
 using System.Collections.Generic;
 
 public class PlayGameServices
@@ -35,6 +38,7 @@ public class PlayGameServices
 	private static void Authenticate()
 	{
 		AuthenticationAttempts++;
+		Console.WriteLine("[game services] sign-in " + (_signedIn ? "succeeded" : "failed"));
 		if (_signedIn)
 		{
 			if (GPGManager.authenticationSucceededEvent != null) GPGManager.authenticationSucceededEvent(TestPlayerId);
@@ -48,17 +52,24 @@ public class PlayGameServices
 	public static void showLeaderboards()
 	{
 		Shown.Add("leaderboards");
+		Console.WriteLine("[game services] show leaderboards");
 	}
 
 	public static void showAchievements()
 	{
 		Shown.Add("achievements");
+		Console.WriteLine("[game services] show achievements");
 	}
 
 	public static void unlockAchievement(string achievementId, bool showsCompletionNotification)
 	{
 		UnlockedAchievements.Add(achievementId);
-		if (_signedIn)
+		Console.WriteLine("[game services] unlockAchievement " + achievementId + (_signedIn ? "" : " (refused: signed out)"));
+		if (_signedIn && achievementId == "")
+		{
+			if (GPGManager.unlockAchievementFailedEvent != null) GPGManager.unlockAchievementFailedEvent(achievementId, "Unknown achievement id");
+		}
+		else if (_signedIn)
 		{
 			bool newlyUnlocked = _accepted.Add(achievementId);
 			if (GPGManager.unlockAchievementSucceededEvent != null) GPGManager.unlockAchievementSucceededEvent(achievementId, newlyUnlocked);
@@ -69,6 +80,7 @@ public class PlayGameServices
 	public static void submitScore(string leaderboardId, long score)
 	{
 		SubmittedScores.Add(new KeyValuePair<string, long>(leaderboardId, score));
+		Console.WriteLine("[game services] submitScore " + leaderboardId + " " + score + (_signedIn ? "" : " (refused: signed out)"));
 	}
 
 	// Test-facing: sign in and raise GPGManager.authenticationSucceededEvent.

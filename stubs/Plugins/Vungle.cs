@@ -1,6 +1,6 @@
 // Stand-in for the Vungle video-ad plug-in. No video is ever available: isAdvertAvailable() is false, display calls
 // are only recorded in Requests and play nothing, so the ad events below never fire. They are declared because
-// VungleListener and ScreenVideoPlayer subscribe to them.
+// VungleListener and ScreenVideoPlayer subscribe to them. Each request is also printed on Console.Out ("[ads] vungle ...").
 using System;
 using System.Collections.Generic;
 
@@ -15,7 +15,7 @@ public static class Vungle
 
 	public static void init(string androidAppId, string iosAppId)
 	{
-		Requests.Add("init " + androidAppId);
+		Record("init " + androidAppId);
 	}
 
 	public static bool isAdvertAvailable()
@@ -25,18 +25,24 @@ public static class Vungle
 
 	public static void displayAdvert(bool showCloseButton)
 	{
-		Requests.Add("displayAdvert");
+		Record("displayAdvert");
 	}
 
 	public static void displayIncentivizedAdvert(bool showCloseButton, string user)
 	{
-		Requests.Add("displayIncentivizedAdvert " + user);
+		Record("displayIncentivizedAdvert " + user);
 	}
 
 	public static void setSoundEnabled(bool enabled)
 	{
 		SoundEnabled = enabled;
-		Requests.Add("setSoundEnabled " + enabled);
+		Record("setSoundEnabled " + enabled);
+	}
+
+	static void Record(string request)
+	{
+		Requests.Add(request);
+		Console.WriteLine("[ads] vungle " + request);
 	}
 
 	// Test-facing: forget the requests and drop every subscriber (call before building a scene).

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's Animator: no animation is played. Parameters (bool, int, float) are stored and
 // read back; triggers stay set until ResetTrigger (IsTriggerSet reads them, a stand-in addition for tests).
-// Animation events are data: the prefab lists them in `events`. When a trigger (or a Play state name) is set,
+// Animation events are data: the prefab lists them in `events`. When a trigger, a bool turned on or a Play state is set,
 // each event listed for that name is sent as gameObject.SendMessage(function, DontRequireReceiver) (or
 // SendMessageUpwards when `upwards`) once `delay` seconds of scaled game time have passed while the animator
 // is enabled and active. The count-down runs in a small hidden MonoBehaviour (AnimatorEventPump) that the
@@ -29,7 +29,7 @@ namespace UnityEngine
 		readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
 		readonly HashSet<string> _triggers = new HashSet<string>();
 
-		public void SetBool(string name, bool value) { _bools[name] = value; }
+		public void SetBool(string name, bool value) { bool old = GetBool(name); _bools[name] = value; if (value && !old) QueueEvents(name); }
 		public bool GetBool(string name) { bool v; return _bools.TryGetValue(name, out v) && v; }
 		public void SetInteger(string name, int value) { _ints[name] = value; }
 		public int GetInteger(string name) { int v; return _ints.TryGetValue(name, out v) ? v : 0; }

@@ -43,11 +43,14 @@ namespace UnityEngine
 			return null;
 		}
 
-		// One frame: time, input edges, Start/Update/coroutines/LateUpdate, triggers, end-of-frame destroys.
+		// One frame: time, input edges, the destroys asked for by host commands since the last frame (a tap comes
+		// within a frame on the engine, so they are gone before the next one), Start/Update/coroutines/LateUpdate,
+		// triggers, end-of-frame destroys.
 		public static void Step(float dt = FrameTime)
 		{
 			Time.Advance(dt);
 			Input.BeginFrame();
+			Runtime.FlushDestroys();
 			Lifecycle.RunFrame();
 			Triggers.Check();
 			Runtime.FlushDestroys();

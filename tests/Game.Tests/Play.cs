@@ -1,6 +1,7 @@
 // Test helper: starts the game through the host's scene builder in a fresh data folder and drives it.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,11 +19,22 @@ public static class Play
 		Restart(before);
 	}
 
-	// The host started again on the same data folder.
+	// The host started again on the same data folder, as a new process: no handler, record or flag is left over
+	// from the last run (static delegates cleared, the stand-ins' records reset, no tile load in progress).
 	public static void Restart(Action<string> before = null)
 	{
 		EngineHost.DataPath = DataPath;
 		EngineHost.Reset();
+		foreach (Type type in typeof(Controller).Assembly.GetTypes())
+		{
+			if (type.ContainsGenericParameters) continue;
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral) field.SetValue(null, null);
+			MethodInfo testReset = type.GetMethod("TestReset", BindingFlags.Static | BindingFlags.Public, null, Type.EmptyTypes, null);
+			if (testReset != null) testReset.Invoke(null, null);
+		}
+		TileTypes.asyncLoadInProgress = false;
+		InputManager.EnableInputs();
 		if (before != null) before(DataPath);
 		SceneBuilder.Build(DataPath);
 		EngineHost.Run(3);
