@@ -43,15 +43,40 @@ public static class Program
 				EngineHost.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true), words[2] == "down");
 				EngineHost.Step();
 				break;
-			case "touch": EngineHost.SetTouch(Parse(words[1]), Parse(words[2])); EngineHost.Step(); break;
-			case "drag": EngineHost.SetTouch(Parse(words[1]), Parse(words[2])); EngineHost.Step(); break;
-			case "lift": EngineHost.ReleaseTouch(); EngineHost.Step(); break;
+			case "touch":
+				_finger = new Vector2(Parse(words[1]), Parse(words[2]));
+				EngineHost.SetTouch(_finger.x, _finger.y);
+				UICamera.Press(_pressed = TopScreen(), true);
+				EngineHost.Step();
+				break;
+			case "drag":
+				Vector2 to = new Vector2(Parse(words[1]), Parse(words[2]));
+				EngineHost.SetTouch(to.x, to.y);
+				UICamera.Drag(_pressed, to - _finger);
+				_finger = to;
+				EngineHost.Step();
+				break;
+			case "lift": EngineHost.ReleaseTouch(); UICamera.Press(_pressed, false); _pressed = null; EngineHost.Step(); break;
 			case "show": Console.Write(Show()); break;
 			case "seed": UnityEngine.Random.InitState(int.Parse(words[1])); break;
 			case "quit": return false;
 			default: Console.WriteLine("unknown command " + words[0]); break;
 		}
 		return true;
+	}
+
+	static Vector2 _finger;
+	static GameObject _pressed;
+
+	// The object a finger lands on: the topmost screen or popup under the UI root that takes touches (has a collider).
+	static GameObject TopScreen()
+	{
+		UIController ui = UIController.GetInstance();
+		if (ui == null || ui.RootPanel == null) return null;
+		GameObject top = null;
+		foreach (Transform t in ui.RootPanel.transform)
+			if (t.gameObject.activeInHierarchy && t.GetComponent<Collider>() != null) top = t.gameObject;
+		return top;
 	}
 
 	static float Parse(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }

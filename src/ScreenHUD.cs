@@ -457,7 +457,8 @@ public class ScreenHUD : ScreenBase {
 	
 	private void ActionPause()
 	{
-		if (UIController.GetInstance().CanPause()) {
+		// A hidden HUD (results, chest draw, free-float) stays subscribed to Back but must not pause.
+		if (gameObject.activeInHierarchy && UIController.GetInstance().CanPause()) {
 			UIController.GetInstance().Pause();
 		}
 	}

@@ -85,8 +85,14 @@ public class DeathTests
 		Assert.Equal(GameController.State.Playing, Game.currentState);
 		Assert.False(Player.killed);
 		Assert.Single(Game.GetTile(Player.tileGridPosition).dynamicTiles);   // the boulder went in the blast
+		Game.Kill(Player);   // within the two-second grace: blasted free again
+		Assert.Equal(GameController.State.Playing, Game.currentState);
+		Assert.False(Player.killed);
 		Play.Do("key RightArrow down", "wait 0.5", "key RightArrow up");
 		Assert.NotEqual(1, Player.tileGridPosition.x);
+		Play.Do("wait 2");
+		Game.Kill(Player);
+		Assert.Equal(GameController.State.Failed, Game.currentState);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 

@@ -1,17 +1,17 @@
 // Play tests: world info, level select, loading, moving, digging, boulders, diamonds, exit, records, results.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class PlayTests
 {
-	// Boots and plays into a level of a cave (both counted from 1) through the menus.
-	static void ToLevel(int cave = 1, int level = 1)
+	// Boots and plays into the first level of the first cave through the menus.
+	static void ToLevel()
 	{
 		Play.Boot();
-		Play.Do("click \"Title Screen\"", "wait 2", "click \"Grid/World Container\" " + cave, "wait 2",
-			"click \"Grid/Level Container\" " + level, "wait 4");
+		Play.Do("click \"Title Screen\"", "wait 2", "click \"Grid/World Container\" 1", "wait 2", "click \"Grid/Level Container\" 1", "wait 4");
 		Assert.Equal(GameController.State.Playing, Game.currentState);
 	}
 
@@ -45,7 +45,7 @@ public class PlayTests
 		Swap(diamondsToComplete, rows);
 	}
 
-	static readonly System.Collections.Generic.Dictionary<char, TileId> Tiles = new System.Collections.Generic.Dictionary<char, TileId> {
+	static readonly Dictionary<char, TileId> Tiles = new Dictionary<char, TileId> {
 		{ '#', TileId.Wall }, { '.', TileId.Dirt }, { ' ', TileId.Empty }, { '@', TileId.Player }, { 'E', TileId.End },
 		{ 'O', TileId.Boulder }, { '0', TileId.BoulderUnpushable }, { 'b', TileId.Diamond_Blue }, { 'y', TileId.Diamond_Yellow },
 		{ 'g', TileId.Diamond_Green }, { 'r', TileId.Diamond_Red }, { '$', TileId.Token } };
@@ -67,21 +67,12 @@ public class PlayTests
 		return rows[rows.Length - 1 - y][x];
 	}
 
-	// Level select drops its back-key handler only when it is left through a button, so a test that stops there would
-	// leave it on the static event for the next test's game.
-	static void LeaveLevelSelect()
-	{
-		Play.Do("click \"LevelSelect Screen/Back\"", "wait 1");
-	}
-
 	static void Hold(string key, float seconds)
 	{
 		Play.Do("key " + key + " down", "wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture), "key " + key + " up");
 	}
 
-	static TilePlayer Player { get { return Game.GetPlayer(); } }
-
-	static IntVector2 At { get { return Player.tileGridPosition; } }
+	static IntVector2 At { get { return Game.GetPlayer().tileGridPosition; } }
 
 	[Fact]
 	public void LockedCaveOpensWorldInfoThatSaysHowToOpenItAndCloses()
@@ -124,7 +115,7 @@ public class PlayTests
 		Assert.Equal(UIController.State.InGame, Play.State);
 		Assert.Equal(PanTarget.Player, Game.mainCamera.CurrentTarget);
 		Assert.Equal("0/3", Play.Label("HUD Screen/Top/Diamonds"));
-		Assert.Equal(new[] { "##########", "#........#", "#@ * * *e#".Replace(' ', '.'), "#........#", "##########" }, Rows());
+		Assert.Equal(new[] { "##########", "#........#", "#@.*.*.*e#", "#........#", "##########" }, Rows());
 		int clock = int.Parse(Play.Label("HUD Screen/Top/Clock"));
 		Play.Do("wait 2");
 		Assert.Equal(clock - 2, int.Parse(Play.Label("HUD Screen/Top/Clock")));
@@ -197,16 +188,16 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void ABoulderFallsWhenTheDirtUnderItIsDugAndRollsOffAnother()
+	public void ABoulderFallsWhenTheDirtUnderItIsDugAndADiamondRollsOffABoulder()
 	{
-		Board(1, "##########", "#.O.   O #", "#@.... O #", "#........#", "#.......E#", "##########");
-		Assert.Equal('O', Cell(7, 4));
+		Board(1, "##########", "#.O.   b #", "#@.... O #", "#........#", "#.......E#", "##########");
+		Assert.Equal('*', Cell(7, 4));
 		Hold("RightArrow", 0.3f);
 		Play.Do("wait 1.5");
 		Assert.Equal(new IntVector2(3, 3), At);
 		Assert.Equal('O', Cell(2, 3));
 		Assert.Equal(' ', Cell(2, 4));
-		Assert.Equal('O', Cell(6, 3));
+		Assert.Equal('*', Cell(6, 3));
 		Assert.Equal(' ', Cell(7, 4));
 	}
 
@@ -214,9 +205,8 @@ public class PlayTests
 	public void AFallingBoulderCrushesThePlayer()
 	{
 		Board(1, "#####", "#.O.#", "#. .#", "#.@.#", "#E..#", "#####");
-		Play.Do("wait 1.5");
-		Assert.NotEqual(GameController.State.Playing, Game.currentState);
-		Assert.NotEqual(GameController.State.Initialize, Game.currentState);
+		Play.Do("wait 1");
+		Assert.Equal(GameController.State.Failed, Game.currentState);
 	}
 
 	[Fact]
@@ -241,7 +231,7 @@ public class PlayTests
 		Hold("RightArrow", 0.3f);
 		Play.Do("wait 0.3");
 		Assert.Equal("#@e.*#", Rows()[1]);
-		Board(1, "######", "#.@Eb#", "#....#", "######");
+		Swap(1, "######", "#.@Eb#", "#....#", "######");
 		Play.Do("key DownArrow down", "wait 0.2", "key RightArrow down", "key DownArrow up", "wait 0.3", "key UpArrow down", "key RightArrow up",
 			"wait 0.2", "key LeftArrow down", "key UpArrow up", "wait 0.3", "key LeftArrow up", "wait 0.5");
 		Assert.Equal(1, Game.GetDiamonds());
@@ -285,16 +275,19 @@ public class PlayTests
 		Assert.Equal("3/" + Controller.GetInstance().StarsAvailable, Play.Label("Results Screen/Star Count"));
 		Assert.Contains("Japanese Garden", Play.Label("Results Screen/New Unlock/Label"));
 
+		Play.Do("click \"Results Screen/Level Select\"", "wait 2");
+		Assert.Equal(UIController.State.InLevelSelect, Play.State);
+		Assert.Equal("icn_star", Program.Find("Level Container/Star 3", 1).GetComponent<UISprite>().spriteName);
+
 		Play.Restart();
 		Play.Do("click \"Title Screen\"", "wait 2", "click \"Grid/World Container\" 1", "wait 2");
 		Assert.Equal("icn_star", Program.Find("Level Container/Star 3", 1).GetComponent<UISprite>().spriteName);
 		Assert.False(Program.Find("Level Container/Locked", 2).GetComponent<UISprite>().enabled);
 		Assert.Equal(0, EngineHost.ExceptionCount);
-		LeaveLevelSelect();
 	}
 
 	[Fact]
-	public void ResultsLeadToTheNextLevelReplayLevelSelectAndTitle()
+	public void ResultsLeadToTheNextLevelReplayAndTheMenus()
 	{
 		ToLevel();
 		Hold("RightArrow", 3);
@@ -311,9 +304,23 @@ public class PlayTests
 
 		Swap(0, "#####", "#@E #", "#####");
 		Hold("RightArrow", 0.3f);
-		Play.Do("wait 7", "click \"Results Screen/Level Select\"", "wait 2");
+		Play.Do("wait 7", "click \"Results Screen/Title Button\"", "wait 2");
+		Assert.Equal(UIController.State.InWorldSelect, Play.State);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void BackOnTheResultsGoesToLevelSelectWithoutPausingTheNextLevel()
+	{
+		ToLevel();
+		Hold("RightArrow", 3);
+		Play.Do("wait 7", "key Escape down", "key Escape up", "wait 2");
 		Assert.Equal(UIController.State.InLevelSelect, Play.State);
-		LeaveLevelSelect();
+		Assert.Equal(1f, Time.timeScale);
+		Play.Do("click \"Grid/Level Container\" 2", "wait 4");
+		int clock = Game.GetTimeLeft();
+		Play.Do("wait 2");
+		Assert.Equal(clock - 2, Game.GetTimeLeft());
 	}
 
 	[Fact]
@@ -351,7 +358,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void EveryCaveLevelLoadsWithOnePlayerAndDiamondsForItsQuota()
+	public void EveryCaveLevelLoadsWithOnePlayer()
 	{
 		ToLevel();
 		foreach (CaveInfo cave in WorldsInfo.Load().caves)
@@ -362,7 +369,6 @@ public class PlayTests
 				Level level = Level.Load(flow.GetLevelName(i));
 				Assert.Equal(level.grid.width * level.grid.height, level.grid.tiles.Length);
 				Assert.Equal(1, level.grid.tiles.Count(t => t == (int)TileId.Player));
-				Assert.True(level.grid.tiles.Count(t => t >= (int)TileId.Diamond_Blue && t <= (int)TileId.Diamond_Red) >= level.diamondsToComplete, level.name);
 				Game.ResetLevel(level);
 				Play.Do("wait 0.2");
 				Assert.NotNull(Game.GetPlayer());

@@ -75,7 +75,7 @@ public class PowerUpTests
 		Assert.Equal(new IntVector2(4, 4), boulder.tileGridPosition);
 		Assert.True(Game.GetPlayer().tileGridPosition.x > 4);
 		Assert.Equal(0, Inventory.GetItemCount(TileId.StopTime));
-		Play.Do("wait 3");
+		Play.Do("wait 4");
 		Assert.False(fly.IsFrozen);
 		Assert.Equal(new IntVector2(4, 3), boulder.tileGridPosition);
 		Assert.True(Game.GetTimeLeft() < clock);
@@ -241,6 +241,14 @@ public class PowerUpTests
 		PowerUps.ClearAllAvailable();
 		Play.Restart();
 		Assert.False(PowerUps.IsAvailable(TileId.Dynamite));
+	}
+
+	[Fact]
+	public void ACharactersFreezeBonusLengthensOnlyTheFreeze()
+	{
+		Play.Boot(d => PlayerPrefs.SetString("Character", "charRobot"));
+		Assert.Equal(5f + 3f, new FreezeTime().Duration);
+		Assert.Equal(5f, new Score2x().Duration);
 	}
 
 	[Fact]
