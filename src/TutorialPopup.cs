@@ -140,6 +140,10 @@ public class TutorialPopup : MonoBehaviour
 		{
 			this.SetupGrabIntro();
 		}
+		else if (tutorial == "Tutorial Grab Outro")
+		{
+			this.SetupGrabOutro();
+		}
 		else if (tutorial == "Tutorial Ramps")
 		{
 			this.SetupRamps();
@@ -354,6 +358,18 @@ public class TutorialPopup : MonoBehaviour
 			break;
 		}
 		this._message = "TUTORIAL_GRAB_INTRO_" + this._line;
+	}
+
+	void SetupGrabOutro()
+	{
+		this._numLines = 1;
+		switch (this._line)
+		{
+		case 0:
+			this.ChooseRockford();
+			break;
+		}
+		this._message = "TUTORIAL_GRAB_OUTRO_" + this._line;
 	}
 
 	void SetupRamps()

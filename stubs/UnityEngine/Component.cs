@@ -150,6 +150,19 @@ namespace UnityEngine
 			if (l != null) mb.lateUpdateCall = () => Runtime.Invoke(mb, l, null);
 		}
 
+		// A behaviour whose object (or a parent) was destroyed earlier in this frame gets no more Update.
+		static bool BeingDestroyed(MonoBehaviour mb)
+		{
+			foreach (KeyValuePair<Object, double> p in Runtime.pendingDestroys)
+			{
+				if (p.Value > Time.timeD + 1e-9) continue;
+				if (ReferenceEquals(p.Key, mb)) return true;
+				for (Transform t = mb.transform; t != null; t = t.parent)
+					if (ReferenceEquals(p.Key, t.gameObject)) return true;
+			}
+			return false;
+		}
+
 		// One frame of Start / Update / coroutines / LateUpdate over the behaviours awake at its beginning.
 		internal static void RunFrame()
 		{
@@ -163,7 +176,7 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour mb in all)
 			{
-				if (!mb.started || !mb.isActiveAndEnabled) continue;
+				if (!mb.started || !mb.isActiveAndEnabled || BeingDestroyed(mb)) continue;
 				if (!mb.callsLooked) LookUpCalls(mb);
 				if (mb.updateCall != null) mb.updateCall();
 			}
