@@ -112,8 +112,8 @@ public static class Program
 		return n > 0 ? found.ElementAtOrDefault(n - 1) : found.LastOrDefault();
 	}
 
-	// The UI state, the achievements queued for game services, the labels, sprites and textures of the active screens, and
-	// during play the board.
+	// The UI state, the achievements queued for game services, the labels, sprites and textures of the active screens,
+	// during play the board, and the level decorations that exist.
 	public static string Show()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -141,6 +141,8 @@ public static class Program
 				sb.AppendLine();
 			}
 		}
+		if (TileDecoration.decorationMap.Count > 0)
+			sb.AppendLine("decorations: " + string.Join(", ", TileDecoration.decorationMap.Values.Select(d => d.name.Replace("(Clone)", "") + " " + d.tileGridPosition)));
 		return sb.ToString();
 	}
 

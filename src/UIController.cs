@@ -250,7 +250,6 @@ public class UIController : FiniteStateMachine<UIController.State> {
 			
 			case AssetLoadingSteps.LOADING_UI:
 				LoadHUD();
-				LoadTutorialPopupForLevel();
 				SetupGameCamera();
 				break;
 			
@@ -413,6 +412,7 @@ public class UIController : FiniteStateMachine<UIController.State> {
 	void InLoadingGame_End()
 	{
 		StartGame();
+		LoadTutorialPopupForLevel();
 	}
 
 	void InLoadingFrontend_Start()
@@ -955,6 +955,7 @@ public class UIController : FiniteStateMachine<UIController.State> {
 		TutorialPopup tutorialPopup = PopupScreen.GetComponent<TutorialPopup>();
 		tutorialPopup.StartTutorial(tutorial);
 		MainController.PauseTime();
+		_isPaused = true;
 	}
 	
 	public void UnloadTutorial()

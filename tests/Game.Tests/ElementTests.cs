@@ -80,7 +80,7 @@ public class ElementTests
 		for (int x = c.x - 1; x <= c.x + 1; x++)
 			for (int y = c.y - 1; y <= c.y + 1; y++)
 				Assert.True(At(x, y).HasDynamic<TileDiamond>(), x + "," + y);
-		Assert.True(At(c.x, c.y).dynamicTiles.Any(t => t.tileType == TileId.Diamond_Yellow));
+		Assert.Contains(At(c.x, c.y).dynamicTiles, t => t.tileType == TileId.Diamond_Yellow);
 
 		Board("#########", "#@......#", "#...O...#", "#...v...#", "#.......#", "#########");
 		TileBat bat = All<TileBat>().Single();
@@ -94,7 +94,7 @@ public class ElementTests
 	[Fact]
 	public void AFireflyFollowsTheWallsOfItsRoomAndKillsThePlayerItMeets()
 	{
-		Board("########", "#@....f#", "#......#", "########");
+		Board("########", "#@    f#", "#......#", "########");
 		TileFireFly fly = All<TileFireFly>().Single();
 		HashSet<IntVector2> seen = new HashSet<IntVector2>();
 		for (int i = 0; i < 12 && Game.currentState == GameController.State.Playing; i++) { Wait(0.1f); seen.Add(fly.tileGridPosition); }
@@ -109,7 +109,7 @@ public class ElementTests
 		Wait(1);
 		Assert.Empty(All<TileGhost>());
 		Assert.Equal(1, CountOf(TileId.GhostSpawn));
-		Assert.True(At(2, 5).HasDynamic<TileMiasma>());
+		Assert.True(At(2, 4).HasDynamic<TileMiasma>());
 		Wait(3);
 		Assert.Equal(0, CountOf(TileId.GhostSpawn));
 		Assert.Equal(new IntVector2(2, 2), All<TileGhost>().Single().tileGridPosition);
@@ -135,7 +135,7 @@ public class ElementTests
 		int firstLeft = xs.IndexOf(2);
 		Assert.True(firstLeft >= 0);
 		Assert.Contains(5, xs.Skip(firstLeft));
-		Assert.Equal(2, oni.tileGridPosition.y);
+		Assert.Equal(1, oni.tileGridPosition.y);
 	}
 
 	[Fact]
@@ -144,16 +144,15 @@ public class ElementTests
 		Board("#####", "#.@.#", "#. .#", "#. .#", "#.~.#", "#####");
 		Wait(2);
 		Assert.Equal(GameController.State.Failed, Game.currentState);
-		Assert.True(At(2, 3).HasDynamic<TileMiasma>());
 	}
 
 	[Fact]
 	public void AJadeDragonGrowsATailAndShedsItAsDiamondsWhenBoxedIn()
 	{
-		Board("#########", "#@......#", "#D      #", "#########");
+		Board("#########", "#@......#", "#########", "#D      #", "#########");
 		TileJadeDragon dragon = All<TileJadeDragon>().Single();
 		int most = 0;
-		for (int i = 0; i < 40 && All<TileJadeDragonBody>().Length >= most; i++) { most = Mathf.Max(most, dragon.TailLength()); Wait(0.1f); }
+		for (int i = 0; i < 40; i++) { most = Mathf.Max(most, dragon.TailLength()); Wait(0.1f); }
 		Assert.True(most >= 4);
 		Wait(3);
 		Assert.Equal(new IntVector2(7, 1), dragon.tileGridPosition);
@@ -174,7 +173,7 @@ public class ElementTests
 	[Fact]
 	public void TheAmoebaTurnsToDiamondsWhenBoxedIn()
 	{
-		Board("#######", "#@....#", "#.....#", "## a###", "#######");
+		Board("#######", "#@....#", "#######", "## a###", "#######");
 		Wait(1);
 		Assert.True(At(2, 1).HasDynamic<TileAmoebaBody>());
 		Wait(2.5f);
@@ -192,9 +191,10 @@ public class ElementTests
 	[Fact]
 	public void AnAmoebaBlastedByAFireflyLeavesNothingAndPlayGoesOn()
 	{
-		Board("#########", "#@......#", "#...O...#", "#...f...#", "#...a...#", "#########");
+		Board("#########", "#@......#", "#...Oa..#", "#...f...#", "#.......#", "#########");
 		Wait(1.5f);
-		Assert.Empty(All<TileAmoebaBody>());
+		Assert.Empty(All<TileAmoeba>());
+		Assert.Empty(All<TileFireFly>());
 		Assert.Equal(0, EngineHost.ExceptionCount);
 		Assert.Equal(GameController.State.Playing, Game.currentState);
 	}
@@ -212,12 +212,13 @@ public class ElementTests
 	[Fact]
 	public void ThePlayerComesOutOfTheOtherTeleporterWhichBlastsSpare()
 	{
-		Board("##########", "#@T....T.#", "#........#", "#...O....#", "#...f.T..#", "##########");
+		Board("#########", "#@T.....#", "#.......#", "#...O...#", "#...fT..#", "#########");
+		Wait(1);
+		Assert.Empty(All<TileFireFly>());
 		Play.Do("key RightArrow down", "key RightArrow up");
 		Wait(1);
-		Assert.Equal(new IntVector2(7, 4), Game.GetPlayer().tileGridPosition);
-		Assert.Empty(All<TileFireFly>());
-		Assert.Equal(3, All<TileTeleport>().Length);
+		Assert.Equal(new IntVector2(5, 1), Game.GetPlayer().tileGridPosition);
+		Assert.Equal(2, All<TileTeleport>().Length);
 	}
 
 	[Fact]

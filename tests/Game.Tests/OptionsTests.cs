@@ -13,14 +13,6 @@ public class OptionsTests
 
 	static string Sprite(string path) { return Program.Find(path).GetComponent<UISprite>().spriteName; }
 
-	static void AllStars()
-	{
-		foreach (CaveInfo cave in WorldsInfo.Load().caves) {
-			LevelFlow flow = LevelFlow.Load(cave.name);
-			for (int i = 0; i < flow.GetNumLevels(); i++) PlayerPrefs.SetInt(flow.GetStarsKey(i), 3);
-		}
-	}
-
 	static void ChooseLanguage(string language)
 	{
 		LanguageButton button = Object.FindObjectsOfType(typeof(LanguageButton)).Cast<LanguageButton>().First(b => b.GetLanguage() == language);
@@ -224,9 +216,11 @@ public class OptionsTests
 	[Fact]
 	public void RatePromptComesOnTheFirstQualifyingWinAndThenEveryThirtieth()
 	{
-		Play.Boot(data => AllStars());
+		Play.Boot();
+		System.Reflection.FieldInfo stars = typeof(Controller).GetField("_starsCollected", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		stars.SetValue(Controller.GetInstance(), 46);
 		Assert.False(RateThisAppManager.ShouldShowPrompt(true));
-		typeof(Controller).GetField("_starsCollected", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Controller.GetInstance(), 47);
+		stars.SetValue(Controller.GetInstance(), 47);
 		Assert.False(RateThisAppManager.ShouldShowPrompt(false));
 		Assert.True(RateThisAppManager.ShouldShowPrompt(true));
 		for (int i = 1; i < 30; i++) Assert.False(RateThisAppManager.ShouldShowPrompt(true));
