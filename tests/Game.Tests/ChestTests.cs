@@ -153,7 +153,7 @@ public class ChestTests
 		Play.Do("click Back", "wait 0.5");
 		Assert.Equal(UIController.State.InWorldSelect, Play.State);
 		Play.Restart();
-		Play.Do("click \"Title Screen\"", "wait 2", "click \"Grid/World Container\" 1", "wait 2", "click \"Grid/Level Container\" 1", "wait 4");
+		Play.ToFirstLevel();
 		Transform player = GameController.GetInstance().GetPlayer().transform;
 		Assert.Contains(player.GetComponentsInChildren<Transform>(), t => t.name == "Character_Jetpack(Clone)");
 	}
@@ -162,7 +162,7 @@ public class ChestTests
 	public void AfterALevelWithAChestTheDrawComesBeforeTheResults()
 	{
 		Play.Boot();
-		Play.Do("click \"Title Screen\"", "wait 2", "click \"Grid/World Container\" 1", "wait 2", "click \"Grid/Level Container\" 1", "wait 4");
+		Play.ToFirstLevel();
 		Level level = new Level();
 		level.scoreThreshold = new int[] { 10, 20, 1000 };
 		level.grid = new TileGrid(5, 3);

@@ -23,18 +23,11 @@ public class DeathTests
 	{
 		Play.Boot();
 		InventoryManager.GetInstance().AddItem(TileId.Premium, premium);
-		Play.Do("click \"Title Screen\"", "wait 2", "click \"Grid/World Container\" 1", "wait 1",
-			"click \"Grid/Level Container\" 1", "wait 3");
+		Play.ToFirstLevel();
 		Assert.Equal(GameController.State.Playing, Game.currentState);
 		if (rows.Length == 0) return;
-		Level level = new Level();
-		level.name = "Test";
+		Level level = Play.Board(Tiles, rows);
 		level.timeToComplete = time;
-		level.scoreThreshold = new int[] { 10, 20, 1000 };
-		level.grid = new TileGrid(rows[0].Length, rows.Length);
-		for (int y = 0; y < rows.Length; y++)
-			for (int x = 0; x < rows[y].Length; x++)
-				level.grid.SetTile(new IntVector2(x, rows.Length - 1 - y), Tiles[rows[y][x]]);
 		Game.ResetLevel(level);
 	}
 

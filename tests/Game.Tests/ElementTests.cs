@@ -21,15 +21,10 @@ public class ElementTests
 	static Level Board(params string[] rows)
 	{
 		Play.Boot();
-		Play.Do("click \"Title Screen\"", "wait 2", "click \"Grid/World Container\" 1", "wait 2", "click \"Grid/Level Container\" 1", "wait 4");
-		Level level = new Level();
-		level.name = "Test";
+		Play.ToFirstLevel();
+		Level level = Play.Board(Tiles, rows);
 		level.timeToComplete = 99;
 		level.scoreThreshold = new int[] { 100, 200, 300 };
-		level.grid = new TileGrid(rows[0].Length, rows.Length);
-		for (int y = 0; y < rows.Length; y++)
-			for (int x = 0; x < rows[y].Length; x++)
-				level.grid.SetTile(new IntVector2(x, rows.Length - 1 - y), Tiles[rows[y][x]]);
 		Random.InitState(7);
 		Game.ResetLevel(level);
 		Play.Do("wait 0.05");

@@ -1,5 +1,6 @@
 // Test helper: starts the game through the host's scene builder in a fresh data folder and drives it.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -38,6 +39,27 @@ public static class Play
 		if (before != null) before(DataPath);
 		SceneBuilder.Build(DataPath);
 		EngineHost.Run(3);
+	}
+
+	// Through the menus into the Tutorial cave's first level, its clock running.
+	public static void ToFirstLevel()
+	{
+		Do("click \"Title Screen\"", "wait 2", "click \"Grid/World Container\" 1", "wait 2", "click \"Grid/Level Container\" 1", "wait 4");
+	}
+
+	// A level of these rows (top row first), each glyph a tile of the map; a minute on the clock and one, two and
+	// three stars at 10, 20 and 1000 points.
+	public static Level Board(IDictionary<char, TileId> tiles, params string[] rows)
+	{
+		Level level = new Level();
+		level.name = "Test";
+		level.timeToComplete = 60;
+		level.scoreThreshold = new int[] { 10, 20, 1000 };
+		level.grid = new TileGrid(rows[0].Length, rows.Length);
+		for (int y = 0; y < rows.Length; y++)
+			for (int x = 0; x < rows[y].Length; x++)
+				level.grid.SetTile(new IntVector2(x, rows.Length - 1 - y), tiles[rows[y][x]]);
+		return level;
 	}
 
 	public static void Do(params string[] commands)

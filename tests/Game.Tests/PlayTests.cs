@@ -11,7 +11,7 @@ public class PlayTests
 	static void ToLevel()
 	{
 		Play.Boot();
-		Play.Do("click \"Title Screen\"", "wait 2", "click \"Grid/World Container\" 1", "wait 2", "click \"Grid/Level Container\" 1", "wait 4");
+		Play.ToFirstLevel();
 		Assert.Equal(GameController.State.Playing, Game.currentState);
 	}
 
@@ -19,15 +19,8 @@ public class PlayTests
 	// b/y/g/r diamonds, $ token) with a minute on the clock and one, two and three stars at 10, 20 and 1000 points.
 	static Level Make(int diamondsToComplete, params string[] rows)
 	{
-		Level level = new Level();
-		level.name = "Test";
-		level.timeToComplete = 60;
+		Level level = Play.Board(Tiles, rows);
 		level.diamondsToComplete = diamondsToComplete;
-		level.scoreThreshold = new int[] { 10, 20, 1000 };
-		level.grid = new TileGrid(rows[0].Length, rows.Length);
-		for (int y = 0; y < rows.Length; y++)
-			for (int x = 0; x < rows[y].Length; x++)
-				level.grid.SetTile(new IntVector2(x, rows.Length - 1 - y), Tiles[rows[y][x]]);
 		return level;
 	}
 
@@ -142,7 +135,7 @@ public class PlayTests
 	{
 		Play.Boot();
 		Game.Controls = GameController.ControlsConfiguration.DPAD;
-		Play.Do("click \"Title Screen\"", "wait 2", "click \"Grid/World Container\" 1", "wait 2", "click \"Grid/Level Container\" 1", "wait 4");
+		Play.ToFirstLevel();
 		Assert.NotNull(Program.Find("HUD Screen/Dpad"));
 		UICamera.Press(Program.Find("Dpad/Right"), true);
 		Play.Do("wait 0.1");

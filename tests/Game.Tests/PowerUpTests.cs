@@ -16,22 +16,16 @@ public class PowerUpTests
 	static void Board(params string[] rows)
 	{
 		Play.Boot();
-		Play.Do("click \"Title Screen\"", "wait 2", "click \"Grid/World Container\" 1", "wait 2", "click \"Grid/Level Container\" 1", "wait 4");
+		Play.ToFirstLevel();
 		Swap(rows);
 	}
 
 	// Swaps the board into the level being played, as a restart would; with no diamond on it the exit is open.
 	static void Swap(params string[] rows)
 	{
-		Level level = new Level();
-		level.name = "Test";
-		level.timeToComplete = 60;
+		Level level = Play.Board(Tiles, rows);
 		level.diamondsToComplete = rows.Sum(r => r.Count(c => c == 'b'));
 		level.scoreThreshold = new int[] { 100, 200, 300 };
-		level.grid = new TileGrid(rows[0].Length, rows.Length);
-		for (int y = 0; y < rows.Length; y++)
-			for (int x = 0; x < rows[y].Length; x++)
-				level.grid.SetTile(new IntVector2(x, rows.Length - 1 - y), Tiles[rows[y][x]]);
 		Game.ResetLevel(level);
 		Play.Do("wait 0.1");
 		Assert.Equal(GameController.State.Playing, Game.currentState);
