@@ -1,5 +1,5 @@
 // The host: does the engine's part. Builds the scene, runs frames, and takes one typed command per line from
-// standard input: wait S, click PATH [N], key NAME down|up, touch X Y, drag X Y, lift, show, seed N (fixes Random), quit.
+// standard input: wait S, click PATH [N] [down|up], key NAME down|up, touch X Y, drag X Y, lift, show, seed N (fixes Random), quit.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,8 +35,11 @@ public static class Program
 		{
 			case "wait": EngineHost.Run(Parse(words[1])); break;
 			case "click":
-				GameObject target = Find(words[1], words.Length > 2 ? int.Parse(words[2]) : 0);
+				string hold = words[words.Length - 1] == "down" || words[words.Length - 1] == "up" ? words[words.Length - 1] : null;
+				int n = words.Length > (hold == null ? 2 : 3) ? int.Parse(words[2]) : 0;
+				GameObject target = Find(words[1], n);
 				if (target == null) Console.WriteLine("no active object at " + words[1]);
+				else if (hold != null) { UICamera.Press(target, hold == "down"); EngineHost.Step(); }
 				else { UICamera.Tap(target); EngineHost.Step(); }
 				break;
 			case "key":
@@ -149,7 +152,9 @@ public static class Program
 	static char Glyph(TileSet set)
 	{
 		if (set == null) return ' ';
-		TileBasic t = set.dynamicTiles.Count > 0 ? set.dynamicTiles[set.dynamicTiles.Count - 1] : set.staticTile;
+		// Dirt covers what is hidden in it (tokens); elsewhere the topmost moving tile shows.
+		bool dirt = set.staticTile != null && set.staticTile.tileType == TileId.Dirt;
+		TileBasic t = set.dynamicTiles.Count > 0 && !dirt ? set.dynamicTiles[set.dynamicTiles.Count - 1] : set.staticTile;
 		if (t == null) return ' ';
 		switch (t.tileType)
 		{
