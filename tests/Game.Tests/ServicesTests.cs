@@ -135,7 +135,11 @@ public class ServicesTests
 	[Fact]
 	public void NoAdIsAskedForWithAdsTurnedOff()
 	{
-		Boot(() => PlayerPrefs.SetInt("TurnOffAds", 1));
+		Boot();
+		IAP.TestMarkPaid("TurnOffAds");
+		Play.Do("click \"Title Screen\"", "wait 2", "click Store", "wait 1", "click \"Store Container/Buy\" 1", "wait 0.5", "click \"Gen Popup/Yes\"", "wait 0.5");
+		Play.Restart();
+		Assert.True(StoreKitListener.TurnOffAds);
 		CompleteTheFirstLevel();
 		Play.Do("click Next", "wait 4");
 		Assert.Equal(UIController.State.InGame, Play.State);
