@@ -33,8 +33,9 @@ public class InputManager : MonoBehaviour
 	static int _consumedFrame = -1;
 
 	/// <summary>
-	/// Raised once when the back key (Escape) goes down; every subscriber runs. Subscribers must
-	/// unsubscribe in OnDestroy.
+	/// Raised once when the back key (Escape) goes down, for the most recent subscriber only (the
+	/// screen or popup on top); once it unsubscribes, the one before it gets the key again.
+	/// Subscribers must unsubscribe in OnDestroy.
 	/// </summary>
 	public static event BackPressedDelegate backPressedEvent
 	{
@@ -77,7 +78,8 @@ public class InputManager : MonoBehaviour
 	{
 		if (_instance == this && _inputEnabled && Input.GetKeyDown(KeyCode.Escape) && _backPressed != null)
 		{
-			_backPressed();
+			System.Delegate[] subscribers = _backPressed.GetInvocationList();
+			((BackPressedDelegate)subscribers[subscribers.Length - 1])();
 		}
 	}
 

@@ -457,8 +457,7 @@ public class ScreenHUD : ScreenBase {
 	
 	private void ActionPause()
 	{
-		// A hidden HUD (results, chest draw, free-float) stays subscribed to Back but must not pause.
-		if (gameObject.activeInHierarchy && UIController.GetInstance().CanPause()) {
+		if (UIController.GetInstance().CanPause()) {
 			UIController.GetInstance().Pause();
 		}
 	}

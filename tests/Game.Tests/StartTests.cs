@@ -36,4 +36,15 @@ public class StartTests
 		Assert.False(Application.QuitRequested);
 		Assert.Equal(UIController.State.InTitle, Play.State);
 	}
+
+	[Fact]
+	public void BackClosesOnlyThePopupOnTop()
+	{
+		Play.Boot();
+		Play.Do("click \"Title Screen\"", "wait 2", "click \"Grid/World Container\" 2", "wait 1");
+		Assert.NotNull(Program.Find("WorldInfo"));
+		Play.Do("key Escape down", "key Escape up", "wait 2");
+		Assert.Null(Program.Find("WorldInfo"));
+		Assert.Equal(UIController.State.InWorldSelect, Play.State);
+	}
 }
