@@ -1,6 +1,7 @@
 // Stand-in for NGUI's Localization: strings by key from Resources/Localization.txt, a CSV file whose first
 // line is "KEY,<language>,<language>..." and whose other lines are "key,value,value...". Values may be quoted
-// ("" is a quote inside quotes) and use \n for a line break. The chosen language is kept in PlayerPrefs "Language".
+// ("" is a quote inside quotes) and use \n for a line break. The language is read once from PlayerPrefs "Language"
+// and then kept in memory; setting it saves it there too.
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -11,10 +12,13 @@ public static class Localization
 	private static List<string> mLanguages = new List<string>();
 	private static Dictionary<string, string[]> mDictionary = new Dictionary<string, string[]>();
 
+	private static string mLanguage;
+
 	public static string language
 	{
-		get { return PlayerPrefs.GetString("Language", "English"); }
+		get { return mLanguage ?? (mLanguage = PlayerPrefs.GetString("Language", "English")); }
 		set {
+			mLanguage = value;
 			PlayerPrefs.SetString("Language", value);
 			UIRoot.Broadcast("OnLocalize");
 		}
@@ -91,4 +95,7 @@ public static class Localization
 		}
 		return rows;
 	}
+
+	// A new start of the game: the language is read from PlayerPrefs again.
+	public static void TestReset() { mLanguage = null; }
 }

@@ -44,15 +44,16 @@ namespace UnityEngine
 		}
 
 		// One frame: time, input edges, the destroys asked for by host commands since the last frame (a tap comes
-		// within a frame on the engine, so they are gone before the next one), Start/Update/coroutines/LateUpdate,
-		// triggers, end-of-frame destroys.
+		// within a frame on the engine, so they are gone before the next one), triggers (the physics step comes
+		// before Update on the engine), Start/Update/coroutines/LateUpdate, end-of-frame destroys. So an object
+		// destroyed in a frame is gone before the next trigger check and never touches what that frame built.
 		public static void Step(float dt = FrameTime)
 		{
 			Time.Advance(dt);
 			Input.BeginFrame();
 			Runtime.FlushDestroys();
-			Lifecycle.RunFrame();
 			Triggers.Check();
+			Lifecycle.RunFrame();
 			Runtime.FlushDestroys();
 		}
 

@@ -179,6 +179,7 @@ public class OptionsTests
 	public void ResetWipesStarsInventoryAndPowerupsAndKeepsSoundAndControls()
 	{
 		Play.Boot(data => {
+			PlayerPrefs.SetString("Language", "French");
 			PlayerPrefs.SetInt("Tutorial.0.stars", 3);
 			PlayerPrefs.SetInt("Inventory.Token", 4);
 			PlayerPrefs.SetInt("StopTime.available", 1);
@@ -187,13 +188,14 @@ public class OptionsTests
 		Play.Do("click \"Title Screen\"", "wait 2");
 		Assert.StartsWith("3/", Play.Label("Star Count"));
 		Play.Do("click Options", "wait 1", "click Music", "click ResetGame", "wait 0.5");
-		Assert.Equal("Reset Game", Play.Label("Gen Popup/Title"));
+		Assert.Equal("Réinitialiser le jeu", Play.Label("Gen Popup/Title"));
 		Play.Do("click Yes", "wait 0.5");
 		Assert.Null(Program.Find("Gen Popup"));
 		Assert.Equal(0, InventoryManager.GetInstance().GetItemCount(TileId.Token));
 		Assert.False(GameController.GetInstance().GetPowerUpManager().IsAvailable(TileId.StopTime));
 		Play.Do("click \"Options Screen/Back\"", "wait 1");
 		Assert.StartsWith("0/", Play.Label("Star Count"));
+		Assert.Equal("Jardin japonais", Program.Find("World Container/Name", 2).GetComponent<UILabel>().text);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 
 		Play.Restart();

@@ -303,6 +303,19 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void TheOldPlayerCollectsNoTokenOfTheNextLevel()
+	{
+		ToLevel();
+		Hold("RightArrow", 3);
+		IntVector2 exit = Game.GetPlayer().tileGridPosition;
+		Play.Do("wait 7");
+		UnityEngine.Random.InitState(5);
+		Play.Do("click \"Results Screen/Next\"", "wait 1");
+		Assert.Contains(Game.GetTile(exit).dynamicTiles, t => t.tileType == TileId.Token);
+		Assert.Equal(0, Game.GetTokens());
+	}
+
+	[Fact]
 	public void BackOnTheResultsGoesToLevelSelectWithoutPausingTheNextLevel()
 	{
 		ToLevel();
