@@ -116,7 +116,7 @@ public static class Program
 	}
 
 	// The UI state, the achievements queued for game services, the labels, sprites and textures of the active screens,
-	// during play the board, and the level decorations that exist.
+	// during play the board and the game camera's position and view height, and the level decorations that exist.
 	public static string Show()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -137,6 +137,8 @@ public static class Program
 		if (game != null && game.enabled && game.GetLevel() != null && game.GetPlayer() != null)
 		{
 			sb.AppendLine("score " + game.GetScore() + "  time " + game.GetTimeLeft() + "  diamonds " + game.GetDiamonds() + "/" + game.GetDiamondsToComplete() + "  tokens " + game.GetTokens());
+			Vector3 cam = game.mainCamera.transform.position;
+			sb.AppendLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "camera ({0:F2}, {1:F2}, {2:F2})  view {3:F1}", cam.x, cam.y, cam.z, game.mainCamera.viewsizeY));
 			for (int y = game.gridSizeY - 1; y >= 0; y--)
 			{
 				sb.Append("  ");
