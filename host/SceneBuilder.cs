@@ -31,6 +31,7 @@ public static class SceneBuilder
 		mainCamera.AddComponent<Camera>();
 		mainCamera.AddComponent<Fisheye>().enabled = false;
 		CameraController cameraController = mainCamera.AddComponent<CameraController>();
+		cameraController.viewsizeY = 9f; // the view Spyglass restores after free-float
 		New("DarkenedCorners", mainCamera).AddComponent<MeshRenderer>().sharedMaterial = new Material();
 
 		GameObject hudCamera = New("Camera (HUD)", root);

@@ -165,7 +165,7 @@ public class CameraController : MonoBehaviour
 	/// <summary>
 	/// Keeps the visible rectangle inside the map bounds. Half the view width and height shrink
 	/// with _zoomLevel, so a zoomed-in camera can get closer to the edges. If the map is smaller
-	/// than the view, max falls below min and Mathf.Clamp returns the min.
+	/// than the view, max is held at min, so the min is returned.
 	/// </summary>
 	public Vector3 ClampCameraTargetPos(Vector3 position){
 
@@ -176,8 +176,8 @@ public class CameraController : MonoBehaviour
 		float minX = mapMin.x + xLen;
 		float minY = mapMin.y + yLen;
 		
-		float maxX = mapMax.x - xLen;
-		float maxY = mapMax.y - yLen;
+		float maxX = Mathf.Max(minX, mapMax.x - xLen);
+		float maxY = Mathf.Max(minY, mapMax.y - yLen);
 
 		position.x = Mathf.Clamp(position.x, minX, maxX);
 		position.y = Mathf.Clamp(position.y, minY, maxY);

@@ -130,6 +130,19 @@ public class PlayTests
 		Assert.Equal(new IntVector2(1, 2), At);
 	}
 
+	// Tutorial 1 is smaller than the view, so the camera stays at the clamp's min.
+	[Fact]
+	public void OnALevelSmallerThanTheViewTheCameraHoldsStillWhileThePlayerMoves()
+	{
+		ToLevel();
+		Vector3 at = Game.mainCamera.transform.position;
+		Hold("DownArrow", 0.1f);
+		Hold("RightArrow", 2.5f);
+		Play.Do("wait 0.5");
+		Assert.Equal(new IntVector2(8, 1), At);
+		Assert.Equal(at, Game.mainCamera.transform.position);
+	}
+
 	[Fact]
 	public void TheOnScreenDpadMovesThePlayerWhenTheControlsSaySo()
 	{
