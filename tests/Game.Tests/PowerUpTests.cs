@@ -111,14 +111,15 @@ public class PowerUpTests
 		Assert.Equal(GameController.State.Playing, Game.currentState);
 	}
 
+	// The spyglass lesson on its shipped level, which is larger than the widened view.
 	[Fact]
 	public void FreeFloatOpensPansAndClosesBackToPlay()
 	{
-		Board("##############################", "#@...........................#", "#............................#",
-			"#............................#", "#............................#", "#............................#",
-			"#............................#", "#............................#", "#............................#",
-			"#............................#", "#............................#", "##############################");
-		Give(TileId.FreeFloat, 1);
+		TutorialTests.ToLevel("Tutorial_Spyglass");
+		Press("Return");
+		Press("RightArrow", 0.6f);
+		Press("Return");
+		Assert.Equal(9f, Game.mainCamera.viewsizeY);
 		Press("Alpha4");
 		Play.Do("wait 1");
 		Assert.Equal(UIController.State.InFreefloat, Play.State);
@@ -126,10 +127,10 @@ public class PowerUpTests
 		Assert.Equal(0f, Time.timeScale);
 		Assert.True(Camera.main.GetComponent<Fisheye>().enabled);
 		Transform cam = Game.mainCamera.transform;
+		Vector3 at = cam.localPosition;
+		UICamera.Drag(Program.Find("Freefloat Screen"), new Vector2(-100, -100));
+		Assert.True(cam.localPosition.x > at.x && cam.localPosition.y > at.y);
 		float x = cam.localPosition.x;
-		UICamera.Drag(Program.Find("Freefloat Screen"), new Vector2(-300, 0));
-		Assert.True(cam.localPosition.x > x);
-		x = cam.localPosition.x;
 		Press("RightArrow", 0.5f);
 		Assert.True(cam.localPosition.x > x);
 		Press("Escape");
@@ -138,6 +139,11 @@ public class PowerUpTests
 		Assert.NotNull(Program.Find("HUD Screen"));
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(Camera.main.GetComponent<Fisheye>().enabled);
+		Assert.Equal(9f, Game.mainCamera.viewsizeY);
+		Press("RightArrow", 2.5f);
+		Play.Do("wait 1");
+		Assert.True(Game.GetPlayer().tileGridPosition.x > 8);
+		Assert.Equal(Game.GetPlayer().transform.position.x, cam.position.x, 1);
 	}
 
 	[Fact]

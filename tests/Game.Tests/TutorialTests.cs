@@ -10,7 +10,7 @@ public class TutorialTests
 	static GameObject Popup { get { return Program.Find("Tutorial Move"); } }
 
 	// Boots with every earlier Tutorial level starred (and the controls given) and plays the named Tutorial level.
-	static void ToLevel(string name, GameController.ControlsConfiguration controls = GameController.ControlsConfiguration.SLIDE)
+	internal static void ToLevel(string name, GameController.ControlsConfiguration controls = GameController.ControlsConfiguration.SLIDE)
 	{
 		int index = Array.IndexOf(LevelFlow.Load("Tutorial").levels, "Tutorial/" + name);
 		Play.Boot(d => {
