@@ -345,14 +345,16 @@ public class PlayTests
 	[Fact]
 	public void TheCameraFollowsThePlayerInsideTheLevelBounds()
 	{
-		Board(0, "##############################", "#@...........................#", "#............................#", "##############################");
+		TutorialTests.ToLevel("Tutorial_Spyglass");
+		Play.Do("key Return down", "key Return up", "wait 0.1");
+		Hold("UpArrow", 0.1f);
 		Play.Do("wait 1");
 		float left = Game.mainCamera.transform.position.x;
 		Assert.True(left > At.x);
-		Hold("RightArrow", 4);
+		Hold("RightArrow", 2);
 		Play.Do("wait 1");
 		Assert.InRange(Game.mainCamera.transform.position.x, At.x - 0.5f, At.x + 0.5f);
-		Hold("RightArrow", 4);
+		Hold("RightArrow", 3);
 		Play.Do("wait 1");
 		Assert.True(Game.mainCamera.transform.position.x < At.x);
 		Assert.True(Game.mainCamera.transform.position.x > left);
