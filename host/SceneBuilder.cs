@@ -46,7 +46,9 @@ public static class SceneBuilder
 		scrim.AddComponent<ScreenScrim>();
 		AddFade(scrim, 0, 0f, 1f);
 		AddFade(scrim, 1, 1f, 0f);
-		New("Loading...", uiRoot).AddComponent<UILabel>().text = "STR_LOADING";
+		GameObject loading = New("Loading...", uiRoot);
+		loading.AddComponent<UILabel>();
+		loading.AddComponent<UILocalize>().key = "STR_LOADING";
 
 		GameObject controller = New("Controller", root);
 		ResolutionSwitchController resolution = controller.AddComponent<ResolutionSwitchController>();

@@ -1,12 +1,17 @@
 // Stand-in for NGUI's UILocalize: the prefabs' static captions. It sets its label to the localised text of its key
-// at Start and again on "OnLocalize", which ScreenLanguage broadcasts after a language change.
+// at Start, again on "OnLocalize", which ScreenLanguage broadcasts after a language change, and when it is enabled
+// again after Start (as NGUI's does), so a label hidden during a language change shows the new one.
 using UnityEngine;
 
 public class UILocalize : MonoBehaviour
 {
 	public string key;
 
-	void Start() { OnLocalize(); }
+	bool started;
+
+	void OnEnable() { if (started) OnLocalize(); }
+
+	void Start() { started = true; OnLocalize(); }
 
 	void OnLocalize()
 	{
