@@ -86,7 +86,7 @@ public class PowerUpTests
 		Press("RightArrow");
 		Play.Do("wait 0.4");
 		Assert.Equal(2 * Game.WorldInfo.blueDiamondPoints, Game.GetScore());
-		Play.Do("wait 5");
+		Play.Do("wait 8"); // 5 s, and 3 s more for Crystal, the first character
 		Assert.Equal(1f, Game.ScoreMultiplier);
 		Assert.False(Program.Find("HUD Screen/Top/Score2x").GetComponent<UISprite>().enabled);
 	}
