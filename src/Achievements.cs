@@ -23,8 +23,10 @@ public class Achievements
 	private static void ReportSucceeded(string achievement, bool newlyUnlocked)
 	{
 		DebugLog("Achievements::Successfully reported " + achievement);
-		// remove from queue
-		DequeueAchievement(achievement);
+		// remove from queue: it keeps names, the service reports ids
+		foreach (string name in PlayerPrefs.GetString("Achievements").Split(','))
+			if (GetAchievementId(name) == achievement)
+				DequeueAchievement(name);
 		ShowBanner();
 	}
 

@@ -69,6 +69,7 @@ public class ServicesTests
 
 		PlayGameServices.TestSignIn();
 		Assert.Equal(new[] { "ACHIEVEMENT_ID_COMPLETE_TUTORIAL" }, PlayGameServices.UnlockedAchievements);
+		Assert.Equal("", PlayerPrefs.GetString("Achievements"));
 	}
 
 	[Fact]
