@@ -30,10 +30,10 @@ public class BubbleManager : MonoBehaviour {
 
     protected void Awake ()
     {
-        // A second manager destroys its own object but still takes over _instance, since nothing
-        // returns early after the Destroy call.
+        // A second manager destroys its own object and leaves _instance as it is.
         if (_instance != null && _instance != this) {
             Destroy (this.gameObject);
+            return;
         }
 
         _instance = this;

@@ -48,14 +48,14 @@ public class CharacterManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// A duplicate destroys its own GameObject but still takes over _instance, because the
-	/// assignment comes after the check.
+	/// A duplicate destroys its own GameObject and leaves _instance as it is.
 	/// </summary>
 	protected void Awake ()
 	{
 		if (_instance != null && _instance != this) 
         {
 			Destroy(this.gameObject);
+			return;
 		} 
 
         _instance = this;

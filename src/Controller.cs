@@ -29,13 +29,14 @@ public class Controller : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// A duplicate destroys its GameObject but still replaces _instance, as in CharacterManager.
+	/// A duplicate destroys its GameObject and leaves _instance as it is, as in CharacterManager.
 	/// </summary>
 	protected void Awake () 
 	{
 		if (_instance != null && _instance != this)
         {
 			Destroy(this.gameObject);
+			return;
 		} 
 
         _instance = this;

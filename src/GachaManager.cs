@@ -41,6 +41,7 @@ public class GachaManager : MonoBehaviour
     {
         if (_instance != null && _instance != this) {
             Destroy (this.gameObject);
+            return;
         }
 
         _instance = this;
@@ -113,7 +114,7 @@ public class GachaManager : MonoBehaviour
 				continue;
 			}
 #endif
-			if ((charm.type & MysteryBox.BoxAttribute.POWERUP) == 0) {
+			if ((charm.type & MysteryBox.BoxAttribute.CHARM) != 0) {
                 charmsAvailable += charm.totalAvailable - GetCharmsCollected(charm.ID);
             }
         }
@@ -174,7 +175,7 @@ public class GachaManager : MonoBehaviour
                 continue;
             }
 
-            if (wantsPowerup || wantsCurrency || this.GetCharmsCollected(charm.ID) < charm.totalAvailable) {
+            if (this.GetCharmsCollected(charm.ID) < charm.totalAvailable || (charm.type & MysteryBox.BoxAttribute.NOLIMIT) != 0) {
                 possibleLength += charm.weight;
             }
         }

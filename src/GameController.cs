@@ -226,8 +226,10 @@ public partial class GameController : FiniteStateMachine<GameController.State> {
 	/// Keeps a single controller: a second instance destroys its own game object.
 	/// </summary>
 	protected void Awake() {
-		if (_instance != null && _instance != this)
+		if (_instance != null && _instance != this) {
 			Destroy(this.gameObject);
+			return;
+		}
 		_instance = this;
 	}
 	

@@ -36,7 +36,7 @@ public class TestResources : MonoBehaviour
 		if (GUI.Button (new Rect(100.0f, 300.0f, 200.0f, 100.0f), "LOAD DECORATIONS"))
 		{
 			// The decoration list must exist before its assets are loaded; the checks below report
-			// which step left a gap.
+			// which step left a gap, and the first decoration is created only when none did.
 			TileTypes.decorations = Decorations.Load();
 			TileTypes.LoadTileDecorationAssets();
 
@@ -56,12 +56,14 @@ public class TestResources : MonoBehaviour
 			{
                 Debug.Log("ERROR 3");
             }
-
-            instance = GameObject.Instantiate(TileTypes.instance.decorationPrefabs[0]) as GameObject;
-            if (instance == null)
-            {
-                Debug.Log("ERROR 4");
-            }
+			else
+			{
+				instance = GameObject.Instantiate(TileTypes.instance.decorationPrefabs[0]) as GameObject;
+				if (instance == null)
+				{
+					Debug.Log("ERROR 4");
+				}
+			}
 		}
 		if (GUI.Button (new Rect(100.0f, 400.0f, 200.0f, 100.0f), "UNLOAD DECORATIONS"))
 		{

@@ -139,6 +139,12 @@ public class TileAmoebaBody : TileEnemy
 	}
 	private bool CanSpawnAtTileSet(TileSet tiles)
 	{
+		// A cell off the board has no static tile, and nothing can grow there.
+		if (tiles.staticTile == null)
+		{
+			return false;
+		}
+		
 		// Check it's not within player range.
 		IntVector2 search = tiles.staticTile.tileGridPosition;
 		TilePlayer player = controller.GetPlayer();

@@ -256,19 +256,19 @@ public class TileDiamond : TileFalling
 		{
 			case TileId.Diamond_Blue:
 				diamondCollect.particleSystem.startColor = new Color(0.8f, 0.84f, 0.85f, 1.0f);
-				diamondCollect.particleSystem.renderer.sharedMaterial.SetColor("_Color",  new Color(0.8f, 0.84f, 0.85f, 1.0f));
+				diamondCollect.particleSystem.renderer.material.SetColor("_Color",  new Color(0.8f, 0.84f, 0.85f, 1.0f));
 				break;
 			case TileId.Diamond_Yellow:
 				diamondCollect.particleSystem.startColor = new Color(1f, 0.8f, 0.2f, 1.0f);
-				diamondCollect.particleSystem.renderer.sharedMaterial.SetColor("_Color",  new Color(1f, 0.8f, 0.2f, 1.0f));
+				diamondCollect.particleSystem.renderer.material.SetColor("_Color",  new Color(1f, 0.8f, 0.2f, 1.0f));
 				break;
 			case TileId.Diamond_Green:
 				diamondCollect.particleSystem.startColor = new Color(0.0f, 0.5f, 0.0f, 1.0f);
-				diamondCollect.particleSystem.renderer.sharedMaterial.SetColor("_Color",  new Color(0.0f, 0.5f, 0.0f, 1.0f));
+				diamondCollect.particleSystem.renderer.material.SetColor("_Color",  new Color(0.0f, 0.5f, 0.0f, 1.0f));
 				break;
 			case TileId.Diamond_Red:
 				diamondCollect.particleSystem.startColor = new Color(1.0f, 0.0f, 0.0f, 1.0f);
-				diamondCollect.particleSystem.renderer.sharedMaterial.SetColor("_Color",  new Color(1.0f, 0.0f, 0.0f, 1.0f));
+				diamondCollect.particleSystem.renderer.material.SetColor("_Color",  new Color(1.0f, 0.0f, 0.0f, 1.0f));
 				break;
 		}
 

@@ -343,7 +343,7 @@ public class TileDynamic : TileBasic
 		{
 			_tileVisualPositionOffsetFromLevel += slant.AdjustDynamicPositionVisually(_tileWorldPosition);
 		}
-		else
+		else if(ts.staticTile != null)
 		{
 			_tileVisualPositionOffsetFromLevel += ts.staticTile.AdjustDynamicPositionVisually(_tileWorldPosition);
 		}

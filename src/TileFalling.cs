@@ -157,7 +157,7 @@ public class TileFalling : TileDynamic
 			else
 			{
 				// Anything below stops the fall and resets the hover timer.
-				for(int i=0;i<toBeOn.dynamicTiles.Count;i++)
+				for(int i=0;toBeOn.dynamicTiles != null && i<toBeOn.dynamicTiles.Count;i++)
 				{
 					TileDynamic extant = toBeOn.dynamicTiles[i];
 					if(extant == this.pusherBackup)

@@ -20,7 +20,7 @@ public class TileMagicWall : TileDynamic
     {
         // A mover passes only while magic is active and gravity is on, and only if it could occupy
         // the tile under the wall.
-        if (_magicIsActive && GameController.GetInstance().ApplyGravity)
+        if (_magicIsActive && GameController.GetInstance().ApplyGravity && mover != null)
         {
             if (!mover.CheckIfSelfCanMoveToPosition(new IntVector2(tileGridPosition.x, tileGridPosition.y - 1)))
             {

@@ -246,8 +246,8 @@ public class TilePlayer : TileDynamic {
 
     void SetInputAxis(Vector2 axis)
     {
-        // Grab held routes the axis to grab movement; otherwise it drives walking.
-        bool bGrabInput = InputManager.GetButton("Grab") || controller.GetGrabButtonState();
+        // Grab held (and not ignored) routes the axis to grab movement; otherwise it drives walking.
+        bool bGrabInput = (InputManager.GetButton("Grab") || controller.GetGrabButtonState()) && (_inputMask & (uint)InputMask.GRAB) == 0;
 
         if (bGrabInput)
         {
@@ -365,6 +365,7 @@ public class TilePlayer : TileDynamic {
 
         bGrabInput = InputManager.GetButton("Grab");
         bGrabInput |= controller.GetGrabButtonState();
+        bGrabInput &= (_inputMask & (uint)InputMask.GRAB) == 0;
 
         // Get Input
         if (bGrabInput)

@@ -503,20 +503,19 @@ public class TileTypes : MonoBehaviour
 				continue;
 			}
 			
+			// Check array bounds: an index at or past the length is logged and skipped.
+			if(index >= decorationPrefabPaths.Length)
+			{
+				Debug.LogError("Index " + index.ToString() + " outside the boundaries of the prefab array of size " + this.decorationPrefabs.Length.ToString() );
+				continue;
+			}
+			
 			// Determine duplicates and load 
 			GameObject duplicate = this.decorationPrefabs[index];
 			// A duplicate index is logged and then overwritten by the later entry.
 			if(duplicate != null)
 			{
 				Debug.LogError("Duplicate decoration entry for index " + index.ToString());
-			}
-			
-			// Check array bounds
-			if(index >= decorationPrefabPaths.Length)
-			{
-				// Logging does not stop the store below, so an index at or past the length still
-				// throws IndexOutOfRangeException.
-				Debug.LogError("Index " + index.ToString() + " outside the boundaries of the prefab array of size " + this.decorationPrefabs.Length.ToString() );
 			}
 			
 			// Load!
@@ -691,6 +690,11 @@ public class TileTypes : MonoBehaviour
 		
 		// Clamp the index bounds
 		int index = Mathf.Clamp(decorationIndex, 0, instance.decorationPrefabs.Length-1);
+		// A slot left empty (a skipped entry or a failed load) has nothing to create.
+		if(instance.decorationPrefabs[index] == null)
+		{
+			return null;
+		}
 		
 		Vector3 creationPos = new Vector3((float)cellPos.x, (float)cellPos.y, 0);
 		// Rotation is taken from the prefab so each decoration keeps its authored orientation.

@@ -27,6 +27,7 @@ public class VFXPoolManager : MonoBehaviour
         if (_instance != null && _instance != this)
         {
             GameObject.Destroy(this.gameObject);
+            return;
         }
         _instance = this;
     }

@@ -1,5 +1,6 @@
 // Treasure chests, charm sets, the collection/odds screens and character select (issue 10).
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,14 +8,24 @@ using Xunit;
 public class ChestTests
 {
 	// World select, the given chests in the inventory, then the draw screen with the box on stage.
-	static void ToGacha(int tokens, int ghost = 0, int pumpkin = 0)
+	static void ToGacha(int tokens, int ghost = 0, int pumpkin = 0, Action<string> before = null)
 	{
-		Play.Boot();
+		Play.Boot(before);
 		Play.Do("click \"Title Screen\"", "wait 2");
 		InventoryManager.GetInstance().AddItem(TileId.Token, tokens);
 		GachaManager.GetInstance().SetCharmsCollected("Charm_Ghost", ghost);
 		GachaManager.GetInstance().SetCharmsCollected("Charm_Pumpkin", pumpkin);
 		Play.Do("click Gacha", "wait 1.2");
+	}
+
+	// The shipped chest catalogue with one text replaced, placed in the data folder, which the game reads first.
+	static Action<string> Catalogue(string text, string replacement)
+	{
+		return data => {
+			Directory.CreateDirectory(Path.Combine(data, "Resources", "Game"));
+			string shipped = File.ReadAllText(Path.Combine(EngineHost.ResourcesRoot, "Resources", "Game", "MysteryBox.txt"));
+			File.WriteAllText(Path.Combine(data, "Resources", "Game", "MysteryBox.txt"), shipped.Replace(text, replacement));
+		};
 	}
 
 	// Opens the box on stage with the random source fixed.
@@ -97,6 +108,28 @@ public class ChestTests
 		Assert.Equal(3, GachaManager.GetInstance().GetCharmsCollected("Charm_Ghost"));
 		Assert.Equal(0, GachaManager.GetInstance().TotalTokens());
 		Assert.NotNull(Program.Find("Buttons/Store"));
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	// A set without limit that is already complete stays in the draw, and the draw has room for it.
+	[Fact]
+	public void ACompleteSetWithoutLimitIsStillDrawn()
+	{
+		ToGacha(1, before: Catalogue("\"charms\": [", "\"charms\": [ { \"ID\": \"Charm_Lucky\", \"filename\": \"prize_charm_lucky\", " +
+			"\"reward\": \"\", \"type\": 9, \"totalAvailable\": 1, \"weight\": 10 },"));
+		GachaManager.GetInstance().SetCharmsCollected("Charm_Lucky", 1);
+		Open(8);
+		Assert.Equal(3, Shown().Length);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	// Gold that counts pieces is no charm left to collect: with every set complete the chest gives items.
+	[Fact]
+	public void GoldWithACountDoesNotHoldTheDrawOnCharms()
+	{
+		ToGacha(1, ghost: 3, pumpkin: 3, before: Catalogue("\"type\": 12,\n\t\t\t\"totalAvailable\": 0", "\"type\": 12,\n\t\t\t\"totalAvailable\": 5"));
+		Open(8);
+		Assert.All(Shown(), p => Assert.True((p.type & MysteryBox.BoxAttribute.NOLIMIT) != 0));
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 

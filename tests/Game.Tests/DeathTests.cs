@@ -187,4 +187,17 @@ public class DeathTests
 		Assert.False(Game.GetGrabButtonState());
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
+
+	// With grab input ignored, holding grab changes nothing: the player walks onto the diamond.
+	[Fact]
+	public void WithGrabIgnoredHoldingGrabStillWalks()
+	{
+		Level(0, 60, "######", "#@* E#", "######");
+		Play.Do("wait 0.1");
+		Player.IgnoreInputs(TilePlayer.InputMask.GRAB);
+		UICamera.Press(Program.Find("HUD Screen/Grab"), true);
+		Play.Do("key RightArrow down", "wait 0.5", "key RightArrow up", "wait 0.5");
+		Assert.Equal(1, Game.GetDiamonds());
+		Assert.True(Player.tileGridPosition.x > 1);
+	}
 }

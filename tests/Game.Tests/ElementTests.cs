@@ -1,6 +1,7 @@
 // Enemy and board-element tests: firefly, butterfly, bat, ghost and spawner, sumo, oni demon, miasma, jade dragon,
 // amoeba, magic wall, teleporters, blasts and decorations, each on a small board played through the real tiles.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -176,6 +177,17 @@ public class ElementTests
 		Assert.Equal(2, CountOf(TileId.Diamond_Green));
 	}
 
+	// Off the board there is no cell: the amoeba on the edge grows only onto the board, then is boxed in.
+	[Fact]
+	public void TheAmoebaOnTheBoardsEdgeGrowsOnlyOntoTheBoard()
+	{
+		Board("#######", "#@....#", "#######", "a #####", "#######");
+		Wait(3.5f);
+		Assert.Empty(All<TileAmoebaBody>());
+		Assert.Equal(2, CountOf(TileId.Diamond_Green));
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
 	[Fact]
 	public void FourAmoebasRoundAHoleFillItWithGlop()
 	{
@@ -202,6 +214,7 @@ public class ElementTests
 		Assert.True(At(3, 1).HasDynamic<TileDiamond>());
 		Assert.True(At(5, 1).HasDynamic<TileBoulder>());
 		Assert.Equal(2, All<TileMagicWall>().Length);
+		Assert.False(All<TileMagicWall>()[0].CanOtherMoveIntoSelf(null));
 	}
 
 	[Fact]
@@ -231,5 +244,19 @@ public class ElementTests
 		Game.ResetLevel(new Level());
 		Wait(0.1f);
 		Assert.Empty(All<TileDecoration>());
+	}
+
+	// A decoration entry whose key is past the end of the list is skipped, and the level still loads.
+	[Fact]
+	public void ADecorationKeyPastTheListsEndIsSkippedAndTheLevelLoads()
+	{
+		Play.Boot(data => {
+			Directory.CreateDirectory(Path.Combine(data, "Resources", "Game"));
+			File.WriteAllText(Path.Combine(data, "Resources", "Game", "Decorations.txt"), "{ \"decorationPrefabPaths\": [ " +
+				"{ \"Key\": 0, \"Value\": \"DE_Default/Prefabs/Decorations/Deco_0\" }, { \"Key\": 2, \"Value\": \"DE_Default/Prefabs/Decorations/Deco_2\" } ] }");
+		});
+		Play.ToFirstLevel();
+		Assert.False(TileTypes.asyncLoadInProgress);
+		Assert.Equal(GameController.State.Playing, Game.currentState);
 	}
 }

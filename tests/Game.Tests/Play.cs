@@ -21,11 +21,13 @@ public static class Play
 	}
 
 	// The host started again on the same data folder, as a new process: no handler, record or flag is left over
-	// from the last run (static delegates cleared, the stand-ins' records reset, no tile load in progress).
+	// from the last run (static delegates cleared, the stand-ins' records reset, no tile load in progress, data files
+	// read from this folder).
 	public static void Restart(Action<string> before = null)
 	{
 		EngineHost.DataPath = DataPath;
 		EngineHost.Reset();
+		typeof(ResourceManager).GetField("_resourcesPath", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, DataPath + "/Resources/");
 		foreach (Type type in typeof(Controller).Assembly.GetTypes())
 		{
 			if (type.ContainsGenericParameters) continue;

@@ -14,6 +14,25 @@ public class StartTests
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
+	// A manager waking a second time, as a scene loaded again would wake it, destroys itself; the first one stays
+	// and the game goes on through it.
+	[Fact]
+	public void ASecondManagerDestroysItselfAndTheFirstStays()
+	{
+		Play.Boot();
+		Object[] first = { Controller.GetInstance(), GameController.GetInstance(), CharacterManager.GetInstance(),
+			GachaManager.GetInstance(), VFXPoolManager.GetInstance(), BubbleManager.GetInstance() };
+		GameObject second = new GameObject("Second");
+		foreach (Object manager in first) second.AddComponent(manager.GetType());
+		Play.Do("wait 0.1");
+		Assert.False(second);
+		Assert.Equal(first, new Object[] { Controller.GetInstance(), GameController.GetInstance(), CharacterManager.GetInstance(),
+			GachaManager.GetInstance(), VFXPoolManager.GetInstance(), BubbleManager.GetInstance() });
+		Play.Do("click \"Title Screen\"", "wait 2");
+		Assert.Equal(UIController.State.InWorldSelect, Play.State);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
 	[Fact]
 	public void TapGoesToWorldSelectWithOnePanelPerCaveThatIsNotDevOnly()
 	{
