@@ -14,12 +14,11 @@ public class GenPop : MonoBehaviour
     public delegate void GenPopCallback( bool value );
     private GenPopCallback Callback;
 
-    private int _numButtons;
+    // Two buttons is the default until SetPopup says otherwise; SetPopup runs before Start.
+    private int _numButtons = 2;
 
     void Start( )
     {
-        // Two buttons is the default until SetPopup says otherwise.
-        _numButtons = 2;
         InputManager.backPressedEvent += ActionBack;
     }
 

@@ -52,7 +52,7 @@ public class ScoreBar : MonoBehaviour
         // happens.
         if (_star3Threshold > 0)
         {
-            Vector3 tempPosition = star3.transform.position;
+            Vector3 tempPosition = star3.transform.localPosition;
 
             tempPosition.x = totalWidth;
             star3.transform.localPosition = tempPosition;
@@ -65,6 +65,7 @@ public class ScoreBar : MonoBehaviour
         }
 
         bar.GetComponent<UIWidget>().width = 0;
+        _targetBarWidth = 0;
     }
 
     void Update()

@@ -126,10 +126,11 @@ public class UIController : FiniteStateMachine<UIController.State> {
 	
 	protected void Awake()
 	{
-		// destroy any previously existing controller
+		// a second controller destroys itself and leaves the existing one as the instance
 		if(_instance != null && _instance != this) 
 			Destroy(gameObject);
-		_instance = this;
+		else
+			_instance = this;
 	}
 
 	/// <summary>
@@ -1650,6 +1651,7 @@ public class UIController : FiniteStateMachine<UIController.State> {
 	void StartLoadingAnimation()
 	{
 		_loadingEllipsis = 0;
+		Loading.text = Localization.Get("STR_LOADING");
 		Loading.gameObject.SetActive(true);
 		StartCoroutine("LoadingAnimation");
 	}

@@ -230,6 +230,14 @@ public class PlayTests
 		Assert.Equal(180, Game.GetScore());
 	}
 
+	// The score bar's stars sit on the bar, not at their world height (issue 23, find 6).
+	[Fact]
+	public void TheScoreBarStarsSitOnTheBar()
+	{
+		ToLevel();
+		Assert.Equal(0f, Program.Find("Score Meter/Star 3").transform.localPosition.y);
+	}
+
 	[Fact]
 	public void TheExitStaysClosedUntilTheQuotaAndThenLetsThePlayerOut()
 	{

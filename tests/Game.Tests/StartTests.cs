@@ -47,4 +47,27 @@ public class StartTests
 		Assert.Null(Program.Find("WorldInfo"));
 		Assert.Equal(UIController.State.InWorldSelect, Play.State);
 	}
+
+	// Back on a popup with one button answers that button (issue 23, find 5).
+	[Fact]
+	public void BackOnAOneButtonPopupAnswersItsButton()
+	{
+		Play.Boot();
+		bool? answer = null;
+		UIController.GetInstance().LoadPopup("STR_TRANSACTION", "STR_PURCHASE_SUCCESSFUL", "STR_OK", null, v => answer = v);
+		Play.Do("wait 0.5", "key Escape down", "key Escape up", "wait 0.5");
+		Assert.Null(Program.Find("Gen Popup"));
+		Assert.True(answer);
+	}
+
+	// A second controller, as a scene reload would make, goes and leaves the first one as the instance (find 16).
+	[Fact]
+	public void ASecondControllerLeavesTheFirstInPlace()
+	{
+		Play.Boot();
+		UIController first = UIController.GetInstance();
+		new GameObject("Second").AddComponent<UIController>();
+		Play.Do("wait 0.1");
+		Assert.Same(first, UIController.GetInstance());
+	}
 }
