@@ -87,10 +87,14 @@ public class Tweakable
 	{
 		JSONNode jNode;
 
-		// The order of these checks decides the JSON form. Any other type, including enums and
-		// structs, is written as an object of its tweakable members. A null member value falls
-		// through to ToJSONClass, where GetType throws.
-		if (obj is bool)
+		// The order of these checks decides the JSON form. A null member value is written as JSON
+		// null and an enum as its name; any other type, including structs, is written as an object
+		// of its tweakable members.
+		if (obj == null)
+		{
+			jNode = null;
+		}
+		else if (obj is bool)
 		{
 			jNode = new JSONData((bool) obj);
 		}
@@ -109,6 +113,10 @@ public class Tweakable
 		else if (obj is string)
 		{
 			jNode = new JSONData((string) obj);
+		}
+		else if (obj is Enum)
+		{
+			jNode = new JSONData(obj.ToString());
 		}
 		else if (obj is Array)
 		{
@@ -172,8 +180,8 @@ public class Tweakable
 	// Internal deserialize functions
 	private static void FromJSONNode(JSONNode jNode, ref object obj)
 	{
-		// The current value's runtime type picks the conversion. A null current value therefore
-		// matches nothing and only logs an error.
+		// The current value's runtime type picks the conversion; a null current value takes the
+		// value as a string.
 		if (jNode is JSONData)
 		{
 			// Primitive type
@@ -181,7 +189,8 @@ public class Tweakable
 			else if (obj is int)    obj = jNode.AsInt;
 			else if (obj is float)  obj = jNode.AsFloat;
 			else if (obj is double) obj = jNode.AsDouble;
-			else if (obj is string) obj = jNode.Value;
+			else if (obj is string || obj == null) obj = jNode.Value;
+			else if (obj is Enum)   obj = Enum.Parse(obj.GetType(), jNode.Value);
 			else                    Debug.LogError("Failed to assign tweakable of base type");
 		}
 		else if (jNode is JSONArray)
@@ -197,8 +206,9 @@ public class Tweakable
 				for (int i = 0; i < jArray.Count; ++i)
 				{
 					// The default instance gives the recursive call a runtime type to convert
-					// into, so element types need a public parameterless constructor.
-					object El = Activator.CreateInstance(type);
+					// into, so element types need a public parameterless constructor; strings
+					// start as null and take the value as a string.
+					object El = type == typeof(string) ? null : Activator.CreateInstance(type);
 					FromJSONNode(jArray[i], ref El);
 					copy.SetValue(El, i);
 				}

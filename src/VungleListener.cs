@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class VungleListener : MonoBehaviour
@@ -65,9 +66,9 @@ public class VungleListener : MonoBehaviour
     
     public static void LogRewardGiven()
     {
-        // Saved as local time in the current culture's text format, which is the form
-        // DateTime.Parse reads back in CheckLastViewTime.
-        PlayerPrefs.SetString("LastReward", DateTime.Now.ToString());
+        // Saved as local time in the round-trip format, which reads back the same in
+        // CheckLastViewTime whatever the device's language or region.
+        PlayerPrefs.SetString("LastReward", DateTime.Now.ToString("o", CultureInfo.InvariantCulture));
     }
     
     void onAdStartEvent()
@@ -95,7 +96,7 @@ public class VungleListener : MonoBehaviour
         bool view_allowed = true;
         if(PlayerPrefs.HasKey("LastReward"))
         {
-            var lastAd = DateTime.Parse(PlayerPrefs.GetString("LastReward"));
+            var lastAd = DateTime.Parse(PlayerPrefs.GetString("LastReward"), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             double totalMinutes = DateTime.Now.Subtract(lastAd).TotalMinutes;
             DebugLog("Total minutes: " + totalMinutes);
             if(totalMinutes < minutesBetweenVideoRewards)

@@ -1,6 +1,8 @@
 // Game services, achievements, leaderboards, analytics, ads, reminders and Tweakable, through the plug-in stand-ins.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -147,6 +149,22 @@ public class ServicesTests
 		Assert.Empty(AdRequests());
 	}
 
+	// A reward time saved under one language is read back under another: the hour's cooldown holds (issue 23, find 22).
+	[Fact]
+	public void TheVideoCooldownHoldsAcrossALanguageChange()
+	{
+		Boot();
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			VungleListener.LogRewardGiven();
+			CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+			Assert.False((bool)typeof(VungleListener).GetMethod("CheckLastViewTime", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
+	}
+
 	public class Tuning
 	{
 		[Tweakable] public int lives = 3;
@@ -181,5 +199,36 @@ public class ServicesTests
 		Assert.Equal("a \"quoted\"\nname", changed.name);
 		Assert.Equal(-2.5f, changed.part.size);
 		Assert.Equal(9, changed.untouched);
+	}
+
+	public enum Mode { Slow, Fast }
+
+	public class Extras
+	{
+		[Tweakable] public string[] names = { "a", "b" };
+		[Tweakable] public Mode mode = Mode.Fast;
+		[Tweakable] public string label;
+		[Tweakable] public Part part;
+	}
+
+	// Null members and an enum survive a snapshot applied back (finds 21, 24).
+	[Fact]
+	public void ATweakableSnapshotKeepsNullsAndEnums()
+	{
+		string snapshot = Tweakable.Snapshot(new Extras { mode = Mode.Slow });
+		Extras back = new Extras();
+		Tweakable.Apply(snapshot, back);
+		Assert.Equal(Mode.Slow, back.mode);
+		Assert.Null(back.label);
+		Assert.Null(back.part);
+	}
+
+	// A string array is applied (find 15).
+	[Fact]
+	public void ATweakableStringArrayIsApplied()
+	{
+		Extras e = new Extras();
+		Tweakable.Apply("{\"names\":[\"x\",\"y\",\"z\"]}", e);
+		Assert.Equal(new[] { "x", "y", "z" }, e.names);
 	}
 }
