@@ -67,7 +67,7 @@ public class Achievements
 	{
 		string munged = PlayerPrefs.GetString("Achievements");
 		char[] delimiterChars = {','};
-		string[] achievements = munged.Split(delimiterChars);
+		string[] achievements = munged.Split(delimiterChars, System.StringSplitOptions.RemoveEmptyEntries);
 		DebugLog("Achievements::ProcessQueue " + achievements.Length);
 		for(int i = 0; i < achievements.Length; ++i)
 		{

@@ -11,6 +11,7 @@ public class FlurryListener : MonoBehaviour
     private static bool _adsAllowed = false;
     private static string _spaceCached = null;
     private static string _spaceToDisplayImmediately = null;
+    private static AdLocation _locationToDisplayImmediately = AdLocation.FullScreen;
     private static FullScreenAdCompletion _completionCallback = null;
 
     public delegate void FullScreenAdCompletion();
@@ -98,7 +99,7 @@ public class FlurryListener : MonoBehaviour
     {
         DebugLogging("FlurryListener:onStartSession");
         FlurryAndroid.onStartSession (_apiKey, initializeAds, enableTestAdsAndLogging);
-        FlurryAndroid.setLogEnabled(true);
+        FlurryAndroid.setLogEnabled(enableTestAdsAndLogging);
         FlurryAndroid.setUserID(SystemInfo.deviceUniqueIdentifier);
     }
 
@@ -182,6 +183,7 @@ public class FlurryListener : MonoBehaviour
     {
         DebugLogging("FlurryListener::fetchAndDisplayAd");
         _spaceToDisplayImmediately = adSpace;
+        _locationToDisplayImmediately = loc;
 
         if (_spaceCached == _spaceToDisplayImmediately)
         {
@@ -294,7 +296,7 @@ public class FlurryListener : MonoBehaviour
 
         if (AreAdsAllowed() && adSpace == _spaceToDisplayImmediately)
         {
-            _displayAd (adSpace, AdLocation.FullScreen, 5);
+            _displayAd (adSpace, _locationToDisplayImmediately, 5);
         }
     }
     

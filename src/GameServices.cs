@@ -27,6 +27,7 @@ public class GameServices : MonoBehaviour
         _showLeaderboards = false;
         SetupForPlatform();
         SetupForAuthenticationState();
+        GPGManager.userSignedOutEvent -= SignedOut;
         GPGManager.userSignedOutEvent += SignedOut;
     }
 
@@ -64,7 +65,9 @@ public class GameServices : MonoBehaviour
     {
         _showSignIn = false;
         if (!PlayGameServices.isSignedIn()) { // Connect
-            // Each sign-in attempt adds these handlers again without removing them.
+            // Taken off first, so neither this button nor the start's silent sign-in adds them twice.
+            GPGManager.authenticationSucceededEvent -= gameServicesAuthenticated;
+            GPGManager.authenticationFailedEvent -= gameServicesFailedToAuthenticate;
             GPGManager.authenticationSucceededEvent += gameServicesAuthenticated;
             GPGManager.authenticationFailedEvent += gameServicesFailedToAuthenticate;
             PlayGameServices.authenticate();

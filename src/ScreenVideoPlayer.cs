@@ -6,7 +6,7 @@ public class ScreenVideoPlayer : ScreenBase
 	/// Reward needs watched / length of at least 0.8, e.g. 24 of 30 seconds watched gives exactly
 	/// 0.8 and is rewarded.
 	/// </summary>
-	private const float _minimumForAward = 0.8f; // Percentage of watched video
+	private const double _minimumForAward = 0.8; // Percentage of watched video
 	
 	public	UILabel Tokens;	
 
@@ -56,6 +56,12 @@ public class ScreenVideoPlayer : ScreenBase
 	void onAdEndEvent()
 	{
 		Debug.Log("onAdEndEvent");
+	}
+
+	void OnDestroy()
+	{
+		Vungle.onAdEndedEvent -= onAdEndEvent;
+		Vungle.onAdViewedEvent -= onVideoViewEvent;
 	}
 
 	void onVideoViewEvent(double watched, double length)

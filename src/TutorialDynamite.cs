@@ -56,8 +56,9 @@ public class TutorialDynamite : TutorialOverlay
 			// until it is used.
 			GameController.GetInstance().EnablePowerUpsInHUD(false, false, false, true);
 			ShowHand(HandDown.gameObject);
-			// Subscribed here and handled once through _waitingForPowerup; the handler is never
-			// removed.
+			// Subscribed here once (taken off first, for a replay) and handled once through
+			// _waitingForPowerup; the handler is removed when the overlay is destroyed.
+			PowerUpManager.PowerupTriggerEvent -= PowerupTriggered;
 			PowerUpManager.PowerupTriggerEvent += PowerupTriggered;
 			GameController.GetInstance().GetPlayer().IgnoreInputsExcept(TilePlayer.InputMask.DYNAMITE);
 			_waitingForPowerup = true;
@@ -87,6 +88,11 @@ public class TutorialDynamite : TutorialOverlay
 	void OnDismissTutorial()
 	{
 		Trigger();
+	}
+
+	void OnDestroy()
+	{
+		PowerUpManager.PowerupTriggerEvent -= PowerupTriggered;
 	}
 
 	public override void SetupForVirtualDPadControls(bool dpadOnLeft)

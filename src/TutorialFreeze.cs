@@ -55,8 +55,9 @@ public class TutorialFreeze : TutorialOverlay
 			// Only the second HUD power-up slot stays enabled, so the player can press nothing but
 			// the taught one.
 			GameController.GetInstance().EnablePowerUpsInHUD(false, true, false, false);
-			// Subscribed on each paused step and never removed here, so a step reached twice adds
-			// a second handler.
+			// Taken off first, so the paused steps and a replay leave one handler; it is removed when
+			// the overlay is destroyed.
+			PowerUpManager.PowerupTriggerEvent -= this.PowerupTriggered;
 			PowerUpManager.PowerupTriggerEvent += this.PowerupTriggered;
 			this.HandDown.gameObject.SetActive(true);
 			GameController.GetInstance().GetPlayer().IgnoreInputsExcept(TilePlayer.InputMask.FREEZE);
@@ -83,6 +84,7 @@ public class TutorialFreeze : TutorialOverlay
 
 			GameController.GetInstance().RefreshPowerUps();
 			GameController.GetInstance().EnablePowerUpsInHUD(false, true, false, false);
+			PowerUpManager.PowerupTriggerEvent -= this.PowerupTriggered;
 			PowerUpManager.PowerupTriggerEvent += this.PowerupTriggered;
 			this.HandDown.gameObject.SetActive(true);
 			GameController.GetInstance().GetPlayer().IgnoreInputsExcept(TilePlayer.InputMask.FREEZE);
@@ -117,6 +119,11 @@ public class TutorialFreeze : TutorialOverlay
 	void OnDismissTutorial()
 	{
 		this.Trigger();
+	}
+
+	void OnDestroy()
+	{
+		PowerUpManager.PowerupTriggerEvent -= this.PowerupTriggered;
 	}
 
 	#region ScriptedEventPlayer

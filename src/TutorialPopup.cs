@@ -479,7 +479,7 @@ public class TutorialPopup : MonoBehaviour
 		// memory.
 		if (this._currentCharacter != this._nextCharacter)
 		{
-			if (this._currentCharacter != null)
+			if (Character.mainTexture != null)
 			{
 				Resources.UnloadAsset(Character.mainTexture);
 			}

@@ -50,7 +50,9 @@ public class TutorialScore2x : TutorialOverlay
 			GameController.GetInstance().RefreshPowerUps();
 			// Only the third HUD slot stays enabled while waiting.
 			GameController.GetInstance().EnablePowerUpsInHUD(false, false, true, false);
-			// Added every time step 1 runs and never removed here.
+			// Taken off first, so a replay leaves one handler; it is removed when the overlay is
+			// destroyed.
+			PowerUpManager.PowerupTriggerEvent -= this.PowerupTriggered;
 			PowerUpManager.PowerupTriggerEvent += this.PowerupTriggered;
 			this.HandDown.gameObject.SetActive(true);
 			GameController.GetInstance().GetPlayer().IgnoreInputsExcept(TilePlayer.InputMask.SCORE2X);
@@ -80,6 +82,11 @@ public class TutorialScore2x : TutorialOverlay
 	void OnDismissTutorial()
 	{
 		this.Trigger();
+	}
+
+	void OnDestroy()
+	{
+		PowerUpManager.PowerupTriggerEvent -= this.PowerupTriggered;
 	}
 
 	#region ScriptedEventPlayer

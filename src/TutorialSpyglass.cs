@@ -47,8 +47,9 @@ public class TutorialSpyglass : TutorialOverlay
 			}
 			GameController.GetInstance().RefreshPowerUps();
 			GameController.GetInstance().EnablePowerUpsInHUD(true, false, false, false);
-			// Subscribed on every pass through step 1 and never removed here, so a reset and
-			// re-trigger adds a second handler.
+			// Taken off first, so a reset and re-trigger leave one handler; it is removed when the
+			// overlay is destroyed.
+			PowerUpManager.PowerupTriggerEvent -= PowerupTriggered;
 			PowerUpManager.PowerupTriggerEvent += PowerupTriggered;
 			HandDown.gameObject.SetActive(true);
 			GameController.GetInstance().GetPlayer().IgnoreInputsExcept(TilePlayer.InputMask.SPYGLASS);
@@ -72,6 +73,11 @@ public class TutorialSpyglass : TutorialOverlay
 	private void OnDismissTutorial()
 	{
 		Trigger();
+	}
+
+	private void OnDestroy()
+	{
+		PowerUpManager.PowerupTriggerEvent -= PowerupTriggered;
 	}
 
 	public override void SetupForVirtualDPadControls(bool dpadOnLeft)

@@ -100,16 +100,17 @@ public class UIBackground : MonoBehaviour
 		{
 			Layer3.transform.position = Vector3.SmoothDamp(Layer3.transform.position, target3, ref velocity3, 3f);
 		}
-		// Settled once within about 0.03 units (squared distance 0.001).
-		if ((target1 - Layer1.transform.position).sqrMagnitude <= 0.001f)
+		// Settled once within 0.001 units (squared distance 0.000001), well inside the smallest
+		// 0.04 swing.
+		if ((target1 - Layer1.transform.position).sqrMagnitude <= 0.000001f)
 		{
 			moving1 = false;
 		}
-		if ((target2 - Layer2.transform.position).sqrMagnitude <= 0.001f)
+		if ((target2 - Layer2.transform.position).sqrMagnitude <= 0.000001f)
 		{
 			moving2 = false;
 		}
-		if ((target3 - Layer3.transform.position).sqrMagnitude <= 0.001f)
+		if ((target3 - Layer3.transform.position).sqrMagnitude <= 0.000001f)
 		{
 			moving3 = false;
 		}
