@@ -20,14 +20,14 @@ public class StartTests
 	public void ASecondManagerDestroysItselfAndTheFirstStays()
 	{
 		Play.Boot();
-		Object[] first = { Controller.GetInstance(), GameController.GetInstance(), CharacterManager.GetInstance(),
-			GachaManager.GetInstance(), VFXPoolManager.GetInstance(), BubbleManager.GetInstance() };
+		Object[] first = { Controller.GetInstance(), GameController.GetInstance(), UIController.GetInstance(),
+			CharacterManager.GetInstance(), GachaManager.GetInstance(), VFXPoolManager.GetInstance(), BubbleManager.GetInstance() };
 		GameObject second = new GameObject("Second");
 		foreach (Object manager in first) second.AddComponent(manager.GetType());
 		Play.Do("wait 0.1");
 		Assert.False(second);
-		Assert.Equal(first, new Object[] { Controller.GetInstance(), GameController.GetInstance(), CharacterManager.GetInstance(),
-			GachaManager.GetInstance(), VFXPoolManager.GetInstance(), BubbleManager.GetInstance() });
+		Assert.Equal(first, new Object[] { Controller.GetInstance(), GameController.GetInstance(), UIController.GetInstance(),
+			CharacterManager.GetInstance(), GachaManager.GetInstance(), VFXPoolManager.GetInstance(), BubbleManager.GetInstance() });
 		Play.Do("click \"Title Screen\"", "wait 2");
 		Assert.Equal(UIController.State.InWorldSelect, Play.State);
 		Assert.Equal(0, EngineHost.ExceptionCount);
@@ -77,16 +77,5 @@ public class StartTests
 		Play.Do("wait 0.5", "key Escape down", "key Escape up", "wait 0.5");
 		Assert.Null(Program.Find("Gen Popup"));
 		Assert.True(answer);
-	}
-
-	// A second controller, as a scene reload would make, goes and leaves the first one as the instance (find 16).
-	[Fact]
-	public void ASecondControllerLeavesTheFirstInPlace()
-	{
-		Play.Boot();
-		UIController first = UIController.GetInstance();
-		new GameObject("Second").AddComponent<UIController>();
-		Play.Do("wait 0.1");
-		Assert.Same(first, UIController.GetInstance());
 	}
 }
