@@ -21,11 +21,8 @@ public class ChestTests
 	// The shipped chest catalogue with one text replaced, placed in the data folder, which the game reads first.
 	static Action<string> Catalogue(string text, string replacement)
 	{
-		return data => {
-			Directory.CreateDirectory(Path.Combine(data, "Resources", "Game"));
-			string shipped = File.ReadAllText(Path.Combine(EngineHost.ResourcesRoot, "Resources", "Game", "MysteryBox.txt"));
-			File.WriteAllText(Path.Combine(data, "Resources", "Game", "MysteryBox.txt"), shipped.Replace(text, replacement));
-		};
+		string shipped = File.ReadAllText(Path.Combine(EngineHost.ResourcesRoot, "Resources", "Game", "MysteryBox.txt"));
+		return data => Play.WriteResource(data, "Game/MysteryBox.txt", shipped.Replace(text, replacement));
 	}
 
 	// Opens the box on stage with the random source fixed.

@@ -1,7 +1,6 @@
 // Enemy and board-element tests: firefly, butterfly, bat, ghost and spawner, sumo, oni demon, miasma, jade dragon,
 // amoeba, magic wall, teleporters, blasts and decorations, each on a small board played through the real tiles.
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -250,11 +249,8 @@ public class ElementTests
 	[Fact]
 	public void ADecorationKeyPastTheListsEndIsSkippedAndTheLevelLoads()
 	{
-		Play.Boot(data => {
-			Directory.CreateDirectory(Path.Combine(data, "Resources", "Game"));
-			File.WriteAllText(Path.Combine(data, "Resources", "Game", "Decorations.txt"), "{ \"decorationPrefabPaths\": [ " +
-				"{ \"Key\": 0, \"Value\": \"DE_Default/Prefabs/Decorations/Deco_0\" }, { \"Key\": 2, \"Value\": \"DE_Default/Prefabs/Decorations/Deco_2\" } ] }");
-		});
+		Play.Boot(data => Play.WriteResource(data, "Game/Decorations.txt", "{ \"decorationPrefabPaths\": [ " +
+			"{ \"Key\": 0, \"Value\": \"DE_Default/Prefabs/Decorations/Deco_0\" }, { \"Key\": 2, \"Value\": \"DE_Default/Prefabs/Decorations/Deco_2\" } ] }"));
 		Play.ToFirstLevel();
 		Assert.False(TileTypes.asyncLoadInProgress);
 		Assert.Equal(GameController.State.Playing, Game.currentState);

@@ -64,6 +64,14 @@ public static class Play
 		return level;
 	}
 
+	// A data file under the data folder's Resources (path like "Game/Decorations.txt"), read before the shipped one.
+	public static void WriteResource(string data, string path, string text)
+	{
+		string file = Path.Combine(data, "Resources", path);
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		File.WriteAllText(file, text);
+	}
+
 	public static void Do(params string[] commands)
 	{
 		foreach (string c in commands) Program.Command(c);

@@ -20,14 +20,14 @@ public class StartTests
 	public void ASecondManagerDestroysItselfAndTheFirstStays()
 	{
 		Play.Boot();
-		Object[] first = { Controller.GetInstance(), GameController.GetInstance(), UIController.GetInstance(),
+		System.Func<Object[]> managers = () => new Object[] { Controller.GetInstance(), GameController.GetInstance(), UIController.GetInstance(),
 			CharacterManager.GetInstance(), GachaManager.GetInstance(), VFXPoolManager.GetInstance(), BubbleManager.GetInstance() };
+		Object[] first = managers();
 		GameObject second = new GameObject("Second");
 		foreach (Object manager in first) second.AddComponent(manager.GetType());
 		Play.Do("wait 0.1");
 		Assert.False(second);
-		Assert.Equal(first, new Object[] { Controller.GetInstance(), GameController.GetInstance(), UIController.GetInstance(),
-			CharacterManager.GetInstance(), GachaManager.GetInstance(), VFXPoolManager.GetInstance(), BubbleManager.GetInstance() });
+		Assert.Equal(first, managers());
 		Play.Do("click \"Title Screen\"", "wait 2");
 		Assert.Equal(UIController.State.InWorldSelect, Play.State);
 		Assert.Equal(0, EngineHost.ExceptionCount);
