@@ -185,9 +185,7 @@ public class CameraController : MonoBehaviour
 		// Z follows the current zoom, so it is recomputed on every clamp.
 		idealZ = GetIdealZ();
 
-		Vector3 camTarget = new Vector3(position.x, position.y, idealZ);
-		
-		return camTarget;
+		return new Vector3(position.x, position.y, idealZ);
 	}
 	
 	void Update () 

@@ -87,7 +87,7 @@ public partial class GameController : FiniteStateMachine<GameController.State> {
 		// With no stored value the default is SLIDE; the enum is stored as its integer value.
 		_controls = (ControlsConfiguration)PlayerPrefs.GetInt ("controls", (int)ControlsConfiguration.SLIDE);
 		// The flag is stored as 1 or 0; any other stored number reads as false.
-		_dpadOnLeft = PlayerPrefs.GetInt ("dpadOnLeft", (int)0) == 1;
+		_dpadOnLeft = PlayerPrefs.GetInt ("dpadOnLeft", 0) == 1;
 		_mConfigLoaded = true;
 	}
 

@@ -226,7 +226,7 @@ public class TileGrid
         {
             for (int j = 0; j < newWidth; j++)
             {
-                newTiles[i * newWidth + j] = (int)tiles[(i + minY) * width + (j + minX)];
+                newTiles[i * newWidth + j] = tiles[(i + minY) * width + (j + minX)];
             }
         }
 
