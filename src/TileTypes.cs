@@ -567,7 +567,7 @@ public class TileTypes : MonoBehaviour
 			if (tileDir == TileDirection._urdl)
 			{
 				// Use the default _urdl tile
-				tempCreatedGameObject = (GameObject)GameObject.Instantiate(TileTypes.instance.tilePrefabsEmpty[16],
+				tempCreatedGameObject = (GameObject)GameObject.Instantiate(TileTypes.instance.tilePrefabsEmpty[(int)TileDirection._urdlh],
 					creationPos + Vector3.forward * 0.5f, Quaternion.identity);
 			}
 			else
