@@ -274,7 +274,7 @@ public class TileDynamic : TileBasic
 				// angle is 0 and the point is start + (±1, -1), the target.
 				IntVector2 xyRotPointVector = tileGridPositionLast + IntVector2.down;
 				float falloff = 1.0f;
-				float curvePercent = (float)(percent);
+				float curvePercent = percent;
 				float angle;
 
 				if(tileGridPosition.x < tileGridPositionLast.x)
