@@ -560,7 +560,7 @@ public class TilePlayer : TileDynamic {
             _lastMoveTime = Time.time;
         }
         // After 3 seconds without moving, the hint check runs every step until it is shown once.
-        if(Time.time > (_lastMoveTime + 3f)) {
+        if(Time.time > (_lastMoveTime + _timeToWaitForHint)) {
             CheckForHint();
         }
         
