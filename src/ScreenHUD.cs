@@ -113,11 +113,11 @@ public class ScreenHUD : ScreenBase {
 	}
 	
 	public void RefreshPowerUps() {
-		PowerUpManager powerUteNubu = GameController.GetInstance().GetPowerUpManager();
-		PowerupGreen.gameObject.SetActive(powerUteNubu.IsAvailable( TileId.FreeFloat ));
-		PowerupRed.gameObject.SetActive(powerUteNubu.IsAvailable( TileId.Dynamite ));
-		PowerupBlue.gameObject.SetActive(powerUteNubu.IsAvailable( TileId.StopTime ));
-		PowerupYellow.gameObject.SetActive(powerUteNubu.IsAvailable( TileId.Score2x ));
+		PowerUpManager powerUpManager = GameController.GetInstance().GetPowerUpManager();
+		PowerupGreen.gameObject.SetActive(powerUpManager.IsAvailable( TileId.FreeFloat ));
+		PowerupRed.gameObject.SetActive(powerUpManager.IsAvailable( TileId.Dynamite ));
+		PowerupBlue.gameObject.SetActive(powerUpManager.IsAvailable( TileId.StopTime ));
+		PowerupYellow.gameObject.SetActive(powerUpManager.IsAvailable( TileId.Score2x ));
 		SetPowerupBlueLabel( InventoryManager.GetInstance().GetItemCount(TileId.StopTime) );
 		SetPowerupYellowLabel( InventoryManager.GetInstance().GetItemCount(TileId.Score2x) );
 		SetPowerupRedLabel( InventoryManager.GetInstance().GetItemCount(TileId.Dynamite) );
@@ -537,13 +537,13 @@ public class ScreenHUD : ScreenBase {
 	
 	public void EnablePowerups(bool green, bool blue, bool yellow, bool red)
 	{
-		PowerUpManager powerUteNubu = GameController.GetInstance().GetPowerUpManager();
+		PowerUpManager powerUpManager = GameController.GetInstance().GetPowerUpManager();
 		// Each flag is ANDed with availability, so passing true never shows a power-up that the
 		// manager reports as unavailable.
-		PowerupGreen.gameObject.SetActive(green && powerUteNubu.IsAvailable( TileId.FreeFloat ));
-		PowerupBlue.gameObject.SetActive(blue && powerUteNubu.IsAvailable( TileId.StopTime ));
-		PowerupYellow.gameObject.SetActive(yellow && powerUteNubu.IsAvailable( TileId.Score2x ));
-		PowerupRed.gameObject.SetActive(red && powerUteNubu.IsAvailable( TileId.Dynamite ));
+		PowerupGreen.gameObject.SetActive(green && powerUpManager.IsAvailable( TileId.FreeFloat ));
+		PowerupBlue.gameObject.SetActive(blue && powerUpManager.IsAvailable( TileId.StopTime ));
+		PowerupYellow.gameObject.SetActive(yellow && powerUpManager.IsAvailable( TileId.Score2x ));
+		PowerupRed.gameObject.SetActive(red && powerUpManager.IsAvailable( TileId.Dynamite ));
 	}
 	
 	private void GrabPress() {
