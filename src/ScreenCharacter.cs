@@ -93,20 +93,17 @@ public class ScreenCharacter : ScreenBase
     {
         Character.CharacterInfo info = CharacterManager.GetInstance().CurCharacterInfo;
         // Compares against the character currently selected in CharacterManager.
-        bool isSelected = id == info.ID;
-        return isSelected;
+        return id == info.ID;
     }
 
     bool IsCharacterLocked(string id, out string file, out int required, out int collected)
     {
-        bool isLocked = !GachaManager.GetInstance().IsRewardUnlocked(id, out file, out required, out collected);
-        return isLocked;
+        return !GachaManager.GetInstance().IsRewardUnlocked(id, out file, out required, out collected);
     }
 
     bool IsCharacterLimitedTime(string id)
     {
-        bool isLimitedTime = false;
-        return isLimitedTime;
+        return false;
     }
 
     public void ActionBack()

@@ -129,7 +129,7 @@ public class ScreenResults : ScreenBase {
 			
 			bool isNewUnlock = (newUnlock != null);
 			NewUnlock.gameObject.SetActive(isNewUnlock);
-			UITweener tween = (UITweener)NewUnlock.GetComponent<UITweener>();
+			UITweener tween = NewUnlock.GetComponent<UITweener>();
 			tween.ResetToBeginning();
 			
 			if (isNewUnlock) {

@@ -1540,9 +1540,7 @@ public class UIController : FiniteStateMachine<UIController.State> {
 	
 	public Vector2 TransformUIScreenPositionToScreenPosition(Vector2 UIscreenPos)
 	{
-		Vector2 screenPos = (Vector2) _UICamera.camera.WorldToScreenPoint(UIscreenPos);
-		
-		return screenPos;
+		return (Vector2) _UICamera.camera.WorldToScreenPoint(UIscreenPos);
 	}
 	
 	/// <summary>
