@@ -70,7 +70,7 @@ public class ScreenLevelSelect : ScreenBase {
 			} else {
 				// Banner ads appear only after 26 stars have been collected overall, and trial
 				// worlds never show them because the buy panel takes that space.
-				if (GetController().StarsCollected >= 26) {
+				if (GetController().StarsCollected >= FlurryListener.MIN_STARS_FOR_ADS) {
 					FlurryListener.AllowAds();
 					FlurryListener.fetchAndDisplayAd("BD Banner - Android", AdLocation.BannerBottom);	
 				}

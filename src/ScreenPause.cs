@@ -12,7 +12,7 @@ public class ScreenPause : ScreenBase {
 	private void Start() {
 		WorldsInfo worlds = WorldsInfo.Load();
 		LevelName.text = worlds.FormatCaveName(GetController().GetLevelFlow().name, Controller.GetInstance().GetLevel());
-		if (GetController().StarsCollected >= 26) {
+		if (GetController().StarsCollected >= FlurryListener.MIN_STARS_FOR_ADS) {
 			FlurryListener.AllowAds();
 			FlurryListener.fetchAndDisplayAd("BD Banner - Android", AdLocation.BannerBottom);	
 		}

@@ -43,7 +43,7 @@ public class ScreenResults : ScreenBase {
 			FlurryListener.fetchAndCacheAd("BD Interstitial - Android", AdLocation.FullScreen);
 		}
 			
-		if (GetController().StarsCollected >= 26) {
+		if (GetController().StarsCollected >= FlurryListener.MIN_STARS_FOR_ADS) {
 			FlurryListener.AllowAds();
 			FlurryListener.fetchAndDisplayAd("BD Banner - Android", AdLocation.BannerBottom);	
 		}
