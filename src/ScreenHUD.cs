@@ -734,7 +734,7 @@ public class ScreenHUD : ScreenBase {
 		
 		// This throws if the price list has no entry for that key. Time would then stay paused,
 		// because the popup that resumes it is never shown.
-		value = string.Format(value, 5.ToString(), list[item]);
+		value = string.Format(value, StoreKitListener.powerupsPerPack.ToString(), list[item]);
 		
         UIController.GetInstance().LoadPopup("STR_NO_POWER_UP", value, "STR_YES", "STR_NO", PurchasePowerup);
 	}
