@@ -306,7 +306,7 @@ public class ScreenHUD : ScreenBase {
 			{
 				Clock.color = Color.cyan;
 			}
-			else if (seconds < MIN_STARS_FOR_SHORT_MESSAGE)
+			else if (seconds < 20)
 			{
 				Clock.color = Color.red;
 			}
