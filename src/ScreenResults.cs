@@ -30,7 +30,7 @@ public class ScreenResults : ScreenBase {
 	private bool _lastLevelInWorld;
 	private bool _firstWin;
 	
-	private int _starAnimsDone;
+	private int _starAnimsPending;
 	
 	private bool _showInterstitial;	
 	private string _whereTo;
@@ -63,7 +63,7 @@ public class ScreenResults : ScreenBase {
 			
 			// Counts the star tweens still pending, and the shown total subtracts this count until
 			// every star has landed.
-			_starAnimsDone = stars;
+			_starAnimsPending = stars;
 			string message;
 			switch (stars) {
 				case 3:
@@ -250,9 +250,9 @@ public class ScreenResults : ScreenBase {
 	}
 	
 	public void OnStarTweenDone() {
-		_starAnimsDone--;
+		_starAnimsPending--;
 		// The last star to land plays a different sound from the ones before it.
-		if (_starAnimsDone > 0) {
+		if (_starAnimsPending > 0) {
 			SoundManager.PlaySfx(StarSFXA, 0.6f);
 		} else {
 			SoundManager.PlaySfx(StarSFXB, 0.6f);
@@ -261,7 +261,7 @@ public class ScreenResults : ScreenBase {
 	}
 	
 	private void RefreshTotalStarCount() {
-		int totalCollected = GetController().StarsCollected - _starAnimsDone;
+		int totalCollected = GetController().StarsCollected - _starAnimsPending;
 		int totalAvailable = GetController().StarsAvailable;
 		
 		StarCount.text = totalCollected.ToString() + "/" + totalAvailable.ToString();
