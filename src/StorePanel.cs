@@ -57,8 +57,8 @@ public class StorePanel : MonoBehaviour
 		
 		if (buyable)
 		{
-			ButtonPopup she = Price.GetComponentInParent<ButtonPopup>();
-			she.SetType(ButtonPopup.ButtonType.GREEN);
+			ButtonPopup button = Price.GetComponentInParent<ButtonPopup>();
+			button.SetType(ButtonPopup.ButtonType.GREEN);
 			Price.text = price;
 		}
 		else
@@ -181,11 +181,11 @@ public class StorePanel : MonoBehaviour
 
 	private	void	SetAsSoldOut()
 	{
-		ButtonPopup she = Price.GetComponentInParent<ButtonPopup>();
-		she.SetType(ButtonPopup.ButtonType.RED);
+		ButtonPopup button = Price.GetComponentInParent<ButtonPopup>();
+		button.SetType(ButtonPopup.ButtonType.RED);
 		
 		// Refresh is needed so the red style shows at once.
-		she.Refresh();
+		button.Refresh();
 		Price.text = Localization.Get("STR_SOLD_OUT");
 	}
 
