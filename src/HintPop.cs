@@ -137,12 +137,12 @@ public class HintPop : MonoBehaviour
 			FlurryListener.onPurchaseFail("Hint popup", _purchaseItem, "Cancelled", null);
 		}
 		else {
-			string nerrors = Localization.Get("STR_PURCHASE_ERROR");
+			string message = Localization.Get("STR_PURCHASE_ERROR");
 			if (error != null) {
 				// A null error leaves only the localized message, with no trailing newline.
-				nerrors = nerrors + "\n" + error;
+				message = message + "\n" + error;
 			}
-			UIController.GetInstance().LoadPopup("STR_TRANSACTION", nerrors, "STR_OK");
+			UIController.GetInstance().LoadPopup("STR_TRANSACTION", message, "STR_OK");
 			FlurryListener.onPurchaseFail("Hint popup", _purchaseItem, "Error", error);
 		}
 	}
