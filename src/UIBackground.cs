@@ -78,9 +78,9 @@ public class UIBackground : MonoBehaviour
 		target2 = center2;
 		target3 = center3;
 		direction = 1f;
-		target1.x += direction * 0.04f;
-		target2.x += direction * 0.08f;
-		target3.x += direction * 0.16f;
+		target1.x += direction * overflow1;
+		target2.x += direction * overflow2;
+		target3.x += direction * overflow3;
 		moving1 = true;
 		moving2 = true;
 		moving3 = true;
@@ -90,15 +90,15 @@ public class UIBackground : MonoBehaviour
 	{
 		if (moving1)
 		{
-			Layer1.transform.position = Vector3.SmoothDamp(Layer1.transform.position, target1, ref velocity1, 3f);
+			Layer1.transform.position = Vector3.SmoothDamp(Layer1.transform.position, target1, ref velocity1, smoothTime);
 		}
 		if (moving2)
 		{
-			Layer2.transform.position = Vector3.SmoothDamp(Layer2.transform.position, target2, ref velocity2, 3f);
+			Layer2.transform.position = Vector3.SmoothDamp(Layer2.transform.position, target2, ref velocity2, smoothTime);
 		}
 		if (moving3)
 		{
-			Layer3.transform.position = Vector3.SmoothDamp(Layer3.transform.position, target3, ref velocity3, 3f);
+			Layer3.transform.position = Vector3.SmoothDamp(Layer3.transform.position, target3, ref velocity3, smoothTime);
 		}
 		// Settled once within 0.001 units (squared distance 0.000001), well inside the smallest
 		// 0.04 swing.
@@ -119,9 +119,9 @@ public class UIBackground : MonoBehaviour
 		if (!moving3)
 		{
 			direction = 0f - direction;
-			target1.x = center1.x + direction * 0.04f;
-			target2.x = center2.x + direction * 0.08f;
-			target3.x = center3.x + direction * 0.16f;
+			target1.x = center1.x + direction * overflow1;
+			target2.x = center2.x + direction * overflow2;
+			target3.x = center3.x + direction * overflow3;
 			moving1 = true;
 			moving2 = true;
 			moving3 = true;
