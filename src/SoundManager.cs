@@ -37,7 +37,7 @@ public class SoundManager : MonoBehaviour {
 	{
         // Only music volume is read back here; SFX volume is saved under "Sound" but not restored
         // in this method.
-        musicVolume = (float)PlayerPrefs.GetFloat("Music", 1);
+        musicVolume = PlayerPrefs.GetFloat("Music", 1);
 
         CurrentState = Music.NONE;
 
@@ -230,7 +230,7 @@ public class SoundManager : MonoBehaviour {
 
     public static float GetMusicVolume()
     {
-        return (float) musicVolume;
+        return musicVolume;
     }
 
 	public static void PlaySfx(AudioClip clip)
