@@ -34,8 +34,7 @@ public class Character
 
 	public static Character Load()
 	{
-		Character characterFile = ResourceManager.DeserializeFromTextFile<Character>("Game/Character.txt");
-		return characterFile;
+		return ResourceManager.DeserializeFromTextFile<Character>("Game/Character.txt");
 	}
 
 	public static bool IsDevOnly(int attr)
