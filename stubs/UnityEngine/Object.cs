@@ -260,7 +260,7 @@ namespace UnityEngine
 			foreach (KeyValuePair<Object, Object> p in map)
 			{
 				Component sc = p.Key as Component;
-				if (sc != null && !(sc is Transform)) CopyFields(sc, (Component)p.Value, map);
+				if (sc != null && !(sc is Transform)) CopyFields(sc, p.Value, map);
 			}
 			if (place != null) place(root);
 			if (root.activeInHierarchy) Lifecycle.ActivateTree(root);
