@@ -182,7 +182,7 @@ public partial class GameController : FiniteStateMachine<GameController.State> {
 	// Following methods and variables reference SoundManager module
 	string DoorOpen = "DE_Default/SFX/BDAud_Exit_Open";
 	string TimeUpSFX = "DE_Default/SFX/BDAud_TimeUpBell";
-	string LevelComleteSFX = "DE_Default/SFX/BDAud_LevelComplete01";
+	string LevelCompleteSFX = "DE_Default/SFX/BDAud_LevelComplete01";
 	string WootSFX = "DE_Default/SFX/BDAud_ExitWoot01";
 
 	// Controls variables
@@ -417,7 +417,7 @@ public partial class GameController : FiniteStateMachine<GameController.State> {
 	
 	protected void CompletedCooldown_Start() {
 		Controller controller = GetComponent<Controller> ();
-		SoundManager.PlaySfx(LevelComleteSFX, 0.6f);
+		SoundManager.PlaySfx(LevelCompleteSFX, 0.6f);
 		SoundManager.PlaySfx(WootSFX, 0.6f);
 		mainCamera.ZoomIn = true;
 		
@@ -1756,7 +1756,7 @@ public partial class GameController : FiniteStateMachine<GameController.State> {
 
 		GameObject _FX = ObjectPool.Instance.GetObjectForType("Dynamite_Explosion", false);
 		_FX.transform.position = PlayerCharacter.transform.position;
-		VFXUtils.PlayFVX(_FX);
+		VFXUtils.PlayVFX(_FX);
 		// Clears the 3×3 area centred on the player.
 		ExplodeTiles( PlayerCharacter.tileGridPosition, 3 );
 		mainCamera.GetComponent<CameraController>().ExecuteCameraShake();

@@ -181,7 +181,7 @@ public class ScreenGacha : ScreenBase {
         mNumTokens--;
         if (OpenVFX != null)
         {
-            VFXUtils.PlayFVX(OpenVFX);
+            VFXUtils.PlayVFX(OpenVFX);
         }
         SoundManager.PlaySfx(OpenSFX, 0.6F);
 

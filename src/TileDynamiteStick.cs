@@ -45,7 +45,7 @@ public class TileDynamiteStick : TileDynamic
 	{
 		_boomTime = Time.time + TileDynamiteStick.fuseTime;
 		SoundManager.PlaySfx(FuseSound, 0.5f);
-		VFXUtils.PlayFVX(Throb_VFX);
+		VFXUtils.PlayVFX(Throb_VFX);
 	}
 
 	protected override IntVector2 OnResolveTilePosition ()
@@ -94,7 +94,7 @@ public class TileDynamiteStick : TileDynamic
 		{
 			var explosion = ObjectPool.Instance.GetObjectForType("Dynamite_Explosion", false);
 			explosion.transform.position = transform.position;
-			VFXUtils.PlayFVX(explosion);
+			VFXUtils.PlayVFX(explosion);
 		}
 
 		SoundManager.PlaySfx(ExplosionSound);

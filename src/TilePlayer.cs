@@ -693,20 +693,20 @@ public class TilePlayer : TileDynamic {
             if(bDoDynamiteEffectAnyway) {
                 if (type == TileId.Dynamite && DynamiteTriggerVFX != null)
                 {
-                    VFXUtils.PlayFVX(DynamiteTriggerVFX);
+                    VFXUtils.PlayVFX(DynamiteTriggerVFX);
                 }
                 else if (type == TileId.StopTime && FreezeTriggerVFX != null)
                 {
-                    VFXUtils.PlayFVX(FreezeTriggerVFX);
+                    VFXUtils.PlayVFX(FreezeTriggerVFX);
                 }
 
                 else if (type == TileId.Score2x && Score2xTriggerVFX != null)
                 {
-                    VFXUtils.PlayFVX(Score2xTriggerVFX);
+                    VFXUtils.PlayVFX(Score2xTriggerVFX);
                 }
                 else if (type == TileId.FreeFloat && FreeFloatTriggerVFX != null)
                 {
-                    VFXUtils.PlayFVX(FreeFloatTriggerVFX);
+                    VFXUtils.PlayVFX(FreeFloatTriggerVFX);
                 }
 
                 FlurryListener.onPowerupTrigger(type.ToString(), 

@@ -22,7 +22,7 @@ public class TileToken : TileDynamic
 			Vector3 zOffset = new Vector3(0, 0, -0.35f);
 			var starDazzle = ObjectPool.Instance.GetObjectForType ("VFX_TokenDazzle", false);
 			starDazzle.transform.position = transform.position + zOffset;
-			VFXUtils.PlayFVX(starDazzle);
+			VFXUtils.PlayVFX(starDazzle);
 			SoundManager.PlaySfx (SFX_TOKEN, 0.3f);
 			player.OnCollectToken ();
 			Suicide ();

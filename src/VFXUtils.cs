@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class VFXUtils
 {
-	public static void PlayFVX(GameObject vfx)
+	public static void PlayVFX(GameObject vfx)
 	{
 		// Switching off and on restarts the effect even when it is already active.
 		vfx.SetActive(false);

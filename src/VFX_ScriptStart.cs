@@ -5,10 +5,10 @@ public class VFX_ScriptStart : MonoBehaviour
     public GameObject Vfx;
 
     /// <summary>
-    /// Vfx must be assigned before this is called, because PlayFVX reads it straight away.
+    /// Vfx must be assigned before this is called, because PlayVFX reads it straight away.
     /// </summary>
     public void ScriptStart()
     {
-        VFXUtils.PlayFVX(Vfx);
+        VFXUtils.PlayVFX(Vfx);
     }
 }
