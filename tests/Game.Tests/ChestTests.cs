@@ -1,4 +1,4 @@
-// Treasure chests, charm sets, the collection/odds screens and character select (issue 10).
+// Treasure chests, charm sets, the collection/odds screens and character select.
 using System;
 using System.IO;
 using System.Linq;

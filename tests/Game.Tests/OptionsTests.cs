@@ -1,4 +1,4 @@
-// Options, sound, language, controls, credits, reset, rate-this-app and resolution (issue 11).
+// Options, sound, language, controls, credits, reset, rate-this-app and resolution.
 using System.Linq;
 using UnityEngine;
 using Xunit;

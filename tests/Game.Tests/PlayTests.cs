@@ -230,7 +230,7 @@ public class PlayTests
 		Assert.Equal(180, Game.GetScore());
 	}
 
-	// The score bar's stars sit on the bar, not at their world height (issue 23, find 6).
+	// The score bar's stars sit on the bar, not at their world height.
 	[Fact]
 	public void TheScoreBarStarsSitOnTheBar()
 	{

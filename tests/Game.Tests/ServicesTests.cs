@@ -149,7 +149,7 @@ public class ServicesTests
 		Assert.Empty(AdRequests());
 	}
 
-	// A reward time saved under one language is read back under another: the hour's cooldown holds (issue 23, find 22).
+	// A reward time saved under one language is read back under another: the hour's cooldown holds.
 	[Fact]
 	public void TheVideoCooldownHoldsAcrossALanguageChange()
 	{
@@ -223,7 +223,7 @@ public class ServicesTests
 		Assert.Null(back.part);
 	}
 
-	// A string array is applied (find 15).
+	// A string array is applied.
 	[Fact]
 	public void ATweakableStringArrayIsApplied()
 	{

@@ -67,7 +67,7 @@ public class StartTests
 		Assert.Equal(UIController.State.InWorldSelect, Play.State);
 	}
 
-	// Back on a popup with one button answers that button (issue 23, find 5).
+	// Back on a popup with one button answers that button.
 	[Fact]
 	public void BackOnAOneButtonPopupAnswersItsButton()
 	{

@@ -1,4 +1,4 @@
-// Tutorial tests: the level's dialog, the overlays stepping on at trigger tiles, and the freeze lesson (issue 8).
+// Tutorial tests: the level's dialog, the overlays stepping on at trigger tiles, and the freeze lesson.
 using System;
 using UnityEngine;
 using Xunit;
